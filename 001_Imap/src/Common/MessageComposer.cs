@@ -1,0 +1,379 @@
+using System;
+using System.Collections;
+using System.Text;
+
+namespace Common
+{
+	/// <summary>
+	/// Collects at most one text part, one HTML part, and any number of inline and attachment
+	/// parts. ComposeMessage then builds the MIME tree from whichever of these are present.
+	/// </summary>
+	internal class MessageComposer
+	{
+	
+		private Beldevia.Mime.MessagePart mTextPart; // PlainTextPart object or UnicodeTextPart object.
+		private Beldevia.Mime.MessagePart mkHtmlPart;
+		private ArrayList mAttachments;
+		private ArrayList mInlines;
+		
+		public MessageComposer()
+		{
+			mAttachments = new ArrayList();
+			mInlines = new ArrayList();
+		}
+		
+		private Beldevia.Mime.MessagePart CreateAlternativeMultipart()
+		{
+     		Beldevia.Mime.ContentField kContent = new Beldevia.Mime.ContentField("multipart/alternative", 0);
+     		Beldevia.Mime.CompositePartData kData = new Beldevia.Mime.CompositePartData();
+				kData.ContentID = null;
+				kData.ContentType = kContent;
+				kData.ContentDisposition = null;
+				kData.Encoding = 0;
+				kData.SubParts = null;
+			return new Beldevia.Mime.MessagePart(kData, 0);
+		}
+		
+		/// <summary>
+		/// Flag 0 sets the type parameter to text/html, and flag 1 sets it to
+		/// multipart/alternative.
+		/// </summary>
+		private Beldevia.Mime.MessagePart CreateRelatedMultipart(uint parameterValueFlag)
+		{
+     		Beldevia.Mime.ContentField kContent = new Beldevia.Mime.ContentField("multipart/related", 0);
+     		String kParameterValue = null;
+			switch(parameterValueFlag)
+			{
+				case 0:
+					kParameterValue = "text/html";
+				break;
+				case 1:
+					kParameterValue = "multipart/alternative";
+				break;
+			}
+				kContent.AddParameter("type", kParameterValue, 0);
+     		Beldevia.Mime.CompositePartData kData = new Beldevia.Mime.CompositePartData();
+				kData.ContentID = null;
+				kData.ContentType = kContent;
+				kData.ContentDisposition = null;
+				kData.Encoding = 0;
+				kData.SubParts = null;
+			return new Beldevia.Mime.MessagePart(kData, 0);
+		}
+
+		private Beldevia.Mime.MessagePart CreateMixedMultipart()
+		{
+     		Beldevia.Mime.ContentField kContent = new Beldevia.Mime.ContentField("multipart/mixed");
+     		Beldevia.Mime.CompositePartData kData = new Beldevia.Mime.CompositePartData();
+				kData.ContentID = null;
+				kData.ContentType = kContent;
+				kData.ContentDisposition = null;
+				kData.Encoding = 0;
+				kData.SubParts = null;
+			return new Beldevia.Mime.MessagePart(kData, 0);
+		}
+		
+		/// <summary>
+		/// Copies the list into a typed array for AddSubParts. Every element must be a MessagePart,
+		/// or the cast throws InvalidCastException. An empty list adds no subparts.
+		/// </summary>
+		private void BindAttachments(ref Beldevia.Mime.MessagePart inMessagePart, ref ArrayList inAttachments)
+		{
+			Beldevia.Mime.MessagePart[] kMessageParts = new Beldevia.Mime.MessagePart[inAttachments.Count];
+			for(int i = 0; i < inAttachments.Count; i++)
+			{
+				kMessageParts[i] = (Beldevia.Mime.MessagePart)inAttachments[i];
+			}
+			inMessagePart.AddSubParts(kMessageParts, 0);
+		}
+
+		/// <summary>
+		/// Replaces any text part set before, including one from UnicodeText, because both share
+		/// mTextPart.
+		/// </summary>
+		public void SetText(Byte[] inPlainText, uint inCharacterSet)
+		{
+     		Beldevia.Mime.PlainTextPartData kData = new Beldevia.Mime.PlainTextPartData();
+				kData.ContentID = null;	
+				kData.ContentType = null;
+				kData.ContentDisposition = null;
+				kData.Encoding = 0;
+				kData.CharacterSet = inCharacterSet;
+			mTextPart = new Beldevia.Mime.MessagePart(kData, 0);
+		}
+		
+		/// <summary>
+		/// Write-only. Replaces any text part set before, including one from SetText.
+		/// </summary>
+		public string UnicodeText
+		{
+			set
+			{
+			     Beldevia.Mime.UnicodeTextPartData kData = new Beldevia.Mime.UnicodeTextPartData();
+					kData.ContentID = null;
+					kData.ContentType = null;
+					kData.ContentDisposition = null;
+					kData.Encoding = 0;
+					kData.Text = value;
+				mTextPart = new Beldevia.Mime.MessagePart(kData, 0);
+			}
+		}
+		
+		public string Html
+		{
+			set
+			{
+			     Beldevia.Mime.HtmlTextPartData kData = new Beldevia.Mime.HtmlTextPartData();
+					kData.ContentID = null;
+					kData.ContentType = null;
+					kData.ContentDisposition = null;
+					kData.Encoding = 0;
+					// ASCIIEncoding turns every character outside 0-127 into '?'. Any HTML that is
+					// not ASCII loses those characters.
+					ASCIIEncoding kEncoding = new ASCIIEncoding();
+					kData.Html = kEncoding.GetBytes(value);
+				mkHtmlPart = new Beldevia.Mime.MessagePart(kData, 0);
+			}
+		}
+
+		/// <summary>
+		/// An empty array or empty file name is silently ignored. A null argument throws on the
+		/// Length check.
+		/// </summary>
+		public void AddAttachmentFromData(byte[] inData, string inFileName)
+		{
+			if((inData.Length == 0)||(inFileName.Length == 0))
+				return;	
+     		// The content type is left null. The name parameter and the filename disposition
+     		// parameter carry the same file name.
+     		Beldevia.Mime.ContentField kContent = new Beldevia.Mime.ContentField(null, 0);
+     		Beldevia.Mime.ContentField kDisposition = new Beldevia.Mime.ContentField("attachment", 0);
+				kContent.AddParameter("name", inFileName, 0);
+				kDisposition.AddParameter("filename", inFileName, 0);
+     		Beldevia.Mime.DataPartData kData = new Beldevia.Mime.DataPartData();
+				kData.ContentID = null;
+				kData.ContentType = kContent;
+				kData.ContentDisposition = kDisposition;
+				kData.Encoding = 0;
+				kData.Data = inData;
+			mAttachments.Add(new Beldevia.Mime.MessagePart(kData, 0));
+		}
+
+		/// <summary>
+		/// Only the path is stored here, and the file is not opened in this method. Empty name or
+		/// path is ignored.
+		/// </summary>
+		public void AddAttachmentFromFile(string inFileName, string inFileFullPath)
+		{
+			if((inFileName.Length == 0)||(inFileFullPath.Length == 0))
+				return;			
+     		Beldevia.Mime.ContentField kContent = new Beldevia.Mime.ContentField(null, 0);
+     		Beldevia.Mime.ContentField kDisposition = new Beldevia.Mime.ContentField("attachment", 0);
+				kContent.AddParameter("name", inFileName, 0);
+				kDisposition.AddParameter("filename", inFileName, 0);
+     		Beldevia.Mime.FilePartData kData = new Beldevia.Mime.FilePartData();
+				kData.ContentID = null;
+				kData.ContentType = kContent;
+				kData.ContentDisposition = kDisposition;
+				kData.Encoding = 0;
+				kData.FilePath = inFileFullPath;
+			mAttachments.Add(new Beldevia.Mime.MessagePart(kData, 0));
+		}
+
+		/// <summary>
+		/// The content ID is stored as given, and the HTML is expected to refer to it. Empty data
+		/// or name is ignored, but an empty content ID is not checked.
+		/// </summary>
+		public void AddInlineFromData(byte[] inData, string inFileName, string inContentId)
+		{
+			if((inData.Length == 0)||(inFileName.Length == 0))
+				return;
+     		Beldevia.Mime.ContentField kContent = new Beldevia.Mime.ContentField(null, 0);
+     		Beldevia.Mime.ContentField kDisposition = new Beldevia.Mime.ContentField("inline", 0);
+				kContent.AddParameter("name", inFileName, 0);
+				kDisposition.AddParameter("filename", inFileName, 0);
+     		Beldevia.Mime.DataPartData kData = new Beldevia.Mime.DataPartData();
+				kData.ContentID = inContentId;
+				kData.ContentType = kContent;
+				kData.ContentDisposition = kDisposition;
+				kData.Encoding = 0;
+				kData.Data = inData;
+			mInlines.Add(new Beldevia.Mime.MessagePart(kData, 0));
+		}
+		
+		/// <summary>
+		/// Inline parts go to mInlines, not mAttachments. ComposeMessage places them in the related
+		/// part when HTML is present.
+		/// </summary>
+		public void AddInlineFromFile(string inFileName, string inFileFullPath, string inContentId)
+		{
+			if((inFileName.Length == 0)||(inFileFullPath.Length == 0))
+				return;			
+     		Beldevia.Mime.ContentField kContent = new Beldevia.Mime.ContentField(null, 0);
+     		Beldevia.Mime.ContentField kDisposition = new Beldevia.Mime.ContentField("inline", 0);
+				kContent.AddParameter("name", inFileName, 0);
+				kDisposition.AddParameter("filename", inFileName, 0);
+     		Beldevia.Mime.FilePartData kData = new Beldevia.Mime.FilePartData();
+				kData.ContentID = inContentId;
+				kData.ContentType = kContent;
+				kData.ContentDisposition = kDisposition;
+				kData.Encoding = 0;
+				kData.FilePath = inFileFullPath;
+			mInlines.Add(new Beldevia.Mime.MessagePart(kData, 0));
+		}
+		
+		public Beldevia.Mime.Message ComposeMessage(Beldevia.Mime.ContactList inFromContact, Beldevia.Mime.ContactList inSenderContact, Beldevia.Mime.ContactList inToContact, Beldevia.Mime.ContactList inCCContact, Beldevia.Mime.ContactList inBCContact, string inMessageSubject)
+   		{
+			// Each content kind adds one bit: text 1, HTML 2, inline parts 4, attachments 8. For
+			// example, text, HTML and attachments give 1+2+8 = 11, which nests the alternative
+			// part inside a mixed part. A value of 0 matches no case, so nothing is built and null
+			// is returned.
+			uint kFlag = (uint)((mTextPart == null) ? 0 : 1);
+				 kFlag += (uint)((mkHtmlPart == null) ? 0 : 2);
+				 kFlag += (uint)((mInlines.Count == 0) ? 0 : 4);
+				 kFlag += (uint)((mAttachments.Count == 0) ? 0 : 8);
+			Beldevia.Mime.Message kMessage = null;
+			Beldevia.Mime.MessagePart kMixedMultipart = null;
+			Beldevia.Mime.MessagePart kAlternativeMultipart = null;
+			Beldevia.Mime.MessagePart kRelatedMultipart = null;
+			switch(kFlag)
+			{
+				case 1:
+					kMessage = new Beldevia.Mime.Message(mTextPart, 0);
+				break;
+				case 2:
+					kMessage = new Beldevia.Mime.Message(mkHtmlPart, 0);
+				break;
+				// With no body, the inline parts are just children of a mixed part.
+				case 4:
+					kMixedMultipart = CreateMixedMultipart();
+					BindAttachments(ref kMixedMultipart, ref mInlines);
+				break;
+				case 8:
+					kMixedMultipart = CreateMixedMultipart();
+					BindAttachments(ref kMixedMultipart, ref mAttachments);
+				break;
+				// Text is added before HTML, so the alternative part lists the plain version
+				// first.
+				case 3:
+					Beldevia.Mime.MessagePart[] kp1 = {mTextPart, mkHtmlPart};
+					kMixedMultipart = CreateAlternativeMultipart();
+					kMixedMultipart.AddSubParts(kp1, 0);
+				break;
+				case 5:
+					Beldevia.Mime.MessagePart[] kp2 = {mTextPart};
+					kMixedMultipart = CreateMixedMultipart();
+					kMixedMultipart.AddSubParts(kp2, 0);
+					BindAttachments(ref kMixedMultipart, ref mInlines);
+				break;
+				case 9:
+					Beldevia.Mime.MessagePart[] kp3 = {mTextPart};
+					kMixedMultipart = CreateMixedMultipart();
+					kMixedMultipart.AddSubParts(kp3, 0);
+					BindAttachments(ref kMixedMultipart, ref mAttachments);
+				break;
+				// The HTML part comes first so it is the root of the related part, and the inline
+				// parts follow it.
+				case 6:
+					Beldevia.Mime.MessagePart[] kp4 = {mkHtmlPart};
+					kMixedMultipart = CreateRelatedMultipart(0);
+					kMixedMultipart.AddSubParts(kp4, 0);
+					BindAttachments(ref kMixedMultipart, ref mInlines);
+				break;
+				case 10:
+					Beldevia.Mime.MessagePart[] kp5 = {mkHtmlPart};
+					kMixedMultipart = CreateMixedMultipart();
+					kMixedMultipart.AddSubParts(kp5, 0);
+					BindAttachments(ref kMixedMultipart, ref mAttachments);
+				break;
+				// Inline parts are added before attachments, so they come first in the mixed part.
+				case 12:
+					kMixedMultipart = CreateMixedMultipart();
+					BindAttachments(ref kMixedMultipart, ref mInlines);
+					BindAttachments(ref kMixedMultipart, ref mAttachments);
+				break;
+				// The related root's type parameter is multipart/alternative because its first
+				// child is the alternative part. The inline parts follow as its siblings.
+				case 7:
+					Beldevia.Mime.MessagePart[] kp6 = {mTextPart, mkHtmlPart};
+					kAlternativeMultipart = CreateAlternativeMultipart();
+					kAlternativeMultipart.AddSubParts(kp6, 0);
+					kMixedMultipart = CreateRelatedMultipart(1);
+					Beldevia.Mime.MessagePart[] kp7 = {kAlternativeMultipart};
+					kMixedMultipart.AddSubParts(kp7, 0);
+					BindAttachments(ref kMixedMultipart, ref mInlines);
+				break;
+				case 11:
+					Beldevia.Mime.MessagePart[] kp8 = {mTextPart, mkHtmlPart};
+					kAlternativeMultipart = CreateAlternativeMultipart();
+					kAlternativeMultipart.AddSubParts(kp8, 0);
+					kMixedMultipart = CreateMixedMultipart();
+					Beldevia.Mime.MessagePart[] kp9 = {kAlternativeMultipart};
+					kMixedMultipart.AddSubParts(kp9, 0);
+					BindAttachments(ref kMixedMultipart, ref mAttachments);
+				break;
+				case 13:
+					kMixedMultipart = CreateMixedMultipart();
+					Beldevia.Mime.MessagePart[] kp10 = {mTextPart};
+					kMixedMultipart.AddSubParts(kp10, 0);
+					BindAttachments(ref kMixedMultipart, ref mInlines);
+					BindAttachments(ref kMixedMultipart, ref mAttachments);
+				break;
+				// HTML and inline parts go into a related part with type text/html. That part
+				// becomes the first child of the mixed root, ahead of the attachments.
+				case 14:
+					kRelatedMultipart = CreateRelatedMultipart(0);
+					Beldevia.Mime.MessagePart[] kp11 = {mkHtmlPart};
+					kRelatedMultipart.AddSubParts(kp11, 0);
+					BindAttachments(ref kRelatedMultipart, ref mInlines);
+					kMixedMultipart = CreateMixedMultipart();
+					Beldevia.Mime.MessagePart[] kp12 = {kRelatedMultipart};
+					kMixedMultipart.AddSubParts(kp12, 0);
+					BindAttachments(ref kMixedMultipart, ref mAttachments);
+				break;
+				// The nesting is mixed > related > alternative. The related part holds the
+				// alternative body, then the inline parts. The mixed part holds the related part,
+				// then the attachments.
+				case 15:
+					Beldevia.Mime.MessagePart[] kp13 = {mTextPart, mkHtmlPart};
+					kAlternativeMultipart = CreateAlternativeMultipart();
+					kAlternativeMultipart.AddSubParts(kp13, 0);
+					kRelatedMultipart = CreateRelatedMultipart(1);
+					Beldevia.Mime.MessagePart[] kp14 = {kAlternativeMultipart};
+					kRelatedMultipart.AddSubParts(kp14, 0);
+					BindAttachments(ref kRelatedMultipart, ref mInlines);
+					kMixedMultipart = CreateMixedMultipart();
+					Beldevia.Mime.MessagePart[] kp15 = {kRelatedMultipart};
+					kMixedMultipart.AddSubParts(kp15, 0);
+					BindAttachments(ref kMixedMultipart, ref mAttachments);
+				break;
+			}
+
+			// Every composite case leaves its outermost container in kMixedMultipart, even when
+			// that container is alternative or related. This field alone decides the message root.
+			if(kMixedMultipart != null)
+				kMessage = new Beldevia.Mime.Message(kMixedMultipart, 0);
+
+			// Headers are set only when a body was built. With no content the caller gets null and
+			// no header is written.
+			if(kMessage != null)
+			{
+				// From is set unconditionally. The other contact lists are set only when they are
+				// non-null.
+				kMessage.SetContactList(inFromContact, 1);
+				if(inSenderContact != null)
+					kMessage.SetContactList(inSenderContact, 4);
+				if(inToContact != null)
+					kMessage.SetContactList(inToContact, 2);
+				if(inCCContact != null)
+					kMessage.SetContactList(inCCContact, 3);			
+				if(inBCContact != null)
+					kMessage.SetContactList(inBCContact, 6);
+				kMessage.SetField(null, inMessageSubject, 7);
+				// This is the MIME version header, always "1.0".
+				kMessage.SetField(null, "1.0", 8);
+			}
+			return kMessage;
+   		}
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Beldevia {
+	/// <summary>
+	/// Holds a native SMTP session pointer; mObject stays null until a derived class sets it.
+	/// </summary>
+	public class bl:IDisposable {
+		protected unsafe BeldeviaOpaqueSmtpSession* mObject;
+		
+		protected unsafe bl() {
+			mObject=null;
+		}
+		
+	#region Disposable
+	
+		private unsafe void ReleaseObject(){
+			Beldevia.Module1.BeldeviaObjectRelease(mObject);
+		}
+		
+		/// <summary>
+		/// Releases the native object only on explicit disposal; mObject is not reset afterwards.
+		/// </summary>
+		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+			if(disposing) {
+				Beldevia.Module1.BeldeviaObjectRelease(mObject);
+			}
+		}
+		
+		public void Dispose() {
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	
+	#endregion
+	}
+}
