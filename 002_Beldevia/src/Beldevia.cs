@@ -325,5 +325,10 @@ namespace Beldevia
 		public License()
 		{
 		}
+
+		/// <summary>
+		/// The licence key that the application hands to the library.
+		/// </summary>
+		public static string Key;
 	}
 }

@@ -24,7 +24,7 @@ namespace Beldevia
       {
         // The pointer is not cleared after release, so the release call can run both here and in
         // Dispose.
-        NativeMethods.BeldeviaObjectRelease(mObject);
+        Module1.BeldeviaObjectRelease(mObject);
       }
     }
     /// <summary>
@@ -36,7 +36,7 @@ namespace Beldevia
       {
         unsafe
         {
-          NativeMethods.BeldeviaObjectRelease(mObject);
+          Module1.BeldeviaObjectRelease(mObject);
         }
       }
     }

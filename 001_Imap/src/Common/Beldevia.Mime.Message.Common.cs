@@ -251,27 +251,27 @@ namespace Common
             // the first.
             switch (inOptions)
             {
-                case ((uint)ContactOption.kFrom):
+                case ((uint)EnumMessageFieldType.From):
                     mContactFrom = inContactList;
                     break;
 
-                case ((uint)ContactOption.kTo):
+                case ((uint)EnumMessageFieldType.To):
                     mContactTo = inContactList;
                     break;
 
-                case ((uint)ContactOption.kSender):
+                case ((uint)EnumMessageFieldType.Sender):
                     mContactSender = inContactList;
                     break;
 
-                case ((uint)ContactOption.kReplyTo):
+                case ((uint)EnumMessageFieldType.ReplyTo):
                     mContactReplyTo = inContactList;
                     break;
 
-                case ((uint)ContactOption.kCc):
+                case ((uint)EnumMessageFieldType.CC):
                     mContactCC = inContactList;
                     break;
 
-                case ((uint)ContactOption.kBcc):
+                case ((uint)EnumMessageFieldType.BCC):
                     mContactBCC = inContactList;
                     break;
             }
@@ -389,7 +389,7 @@ namespace Common
             // "filename"; an empty string found there is kept.
             if (null == filename)
             {
-                ContentTypeHeader type     = inPartData.ContentType;
+                ContentField type     = inPartData.ContentType;
                 filename = type.FindParameterValue("name", 0);
             }
 

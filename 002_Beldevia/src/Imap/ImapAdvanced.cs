@@ -110,6 +110,19 @@ namespace Beldevia.Imap
 			mPartial = inPartial;
 			mSelector = 11;
 		}
+		/// <summary>
+		/// Fills outAttribute for the session; its strings stay valid until the next call or
+		/// Dispose.
+		/// </summary>
+		internal void GetCData(BeldeviaFetchMessageAttribute* outAttribute)
+		{
+			ClearCData();
+			mSectionPtr = (IntPtr)Module1.Ansi(mSection);
+			mPartialPtr = (IntPtr)Module1.Ansi(mPartial);
+			outAttribute->selector = mSelector;
+			outAttribute->section = (sbyte*)mSectionPtr;
+			outAttribute->partial = (sbyte*)mPartialPtr;
+		}
 		private void ClearCData()
 		{
 			if (mSectionPtr != IntPtr.Zero)
@@ -242,6 +255,28 @@ namespace Beldevia.Imap
 			mString = inString;
 		}
 		/// <summary>
+		/// Converts the data for the session: the selector (3 for the attributes, 4 for the fetch
+		/// string, else an EnumImapDataFetchOptions macro), the attributes and the string, valid
+		/// until the next call or Dispose.
+		/// </summary>
+		internal uint GetCData(out BeldeviaFetchMessageAttribute* outAttributes, out int outCount, out sbyte* outString)
+		{
+			ClearCData();
+			outCount = mAttributes == null ? 0 : mAttributes.Length;
+			if (outCount > 0)
+			{
+				mAttr = (BeldeviaFetchMessageAttribute*)Module1.BeldeviaMalloc((uint)(outCount * sizeof(BeldeviaFetchMessageAttribute)));
+				for (int i = 0; i < outCount; i++)
+				{
+					mAttributes[i].GetCData(mAttr + i);
+				}
+			}
+			mStringPtr = (IntPtr)Module1.Ansi(mString);
+			outAttributes = mAttr;
+			outString = (sbyte*)mStringPtr;
+			return mSelector;
+		}
+		/// <summary>
 		/// This frees the native copies of the fetch string and the attribute block. Since the
 		/// fields are reset afterwards, ClearCData can run again from either Dispose or the
 		/// finalizer without a double free.
@@ -260,8 +295,10 @@ namespace Beldevia.Imap
 			mAttr = null;
 		}
 		
-		[DllImport("Beldevia.dll", CharSet = CharSet.Ansi)] 
-		private static extern void FreeFetchMessageAttribute(BeldeviaFetchMessageAttribute* inAttribute);
+		private static void FreeFetchMessageAttribute(BeldeviaFetchMessageAttribute* inAttribute)
+		{
+			Module1.BeldeviaFree(inAttribute);
+		}
 	}
 	/// <summary>
 	/// Provides data for IMAP commands
@@ -271,6 +308,13 @@ namespace Beldevia.Imap
 		private string mSourceMailboxName;
 		private string mDestMailboxName;
 		private Message[] mAppendedMessages;
+
+		internal ImapCommandData(string inSourceMailboxName, string inDestMailboxName, Message[] inAppendedMessages)
+		{
+			mSourceMailboxName = inSourceMailboxName;
+			mDestMailboxName = inDestMailboxName;
+			mAppendedMessages = inAppendedMessages;
+		}
 		/// <summary>
 		/// Releases the ImapCommandData object.
 		/// </summary>

@@ -4,6 +4,7 @@ namespace Beldevia.Imap
   using System.Runtime.InteropServices;
   using Beldevia;
   using Beldevia.Mime;
+  using Exception = Beldevia.Exception;
 
 
   /// <summary>
@@ -680,15 +681,15 @@ namespace Beldevia.Imap
       mBCC = null;
       mInReplyTo = null;
       mMessageID = null;
-      UInt32 date = (UInt32)inData->date;
-      if (date != 0)
+      sbyte * date = inData->date;
+      if (date != null)
       {
-        mDate = new String((sbyte *)date);
+        mDate = new String(date);
       }
-      UInt32 subject = (UInt32)inData->subject;
-      if (subject != 0)
+      sbyte * subject = inData->subject;
+      if (subject != null)
       {
-        mSubject = new String((sbyte *)subject);
+        mSubject = new String(subject);
       }
       UInt32 from = (UInt32)inData->from;
       if (from != 0)
@@ -720,15 +721,15 @@ namespace Beldevia.Imap
       {
         mBCC = new ContactList(bcc);
       }
-      UInt32 inReplyTo = (UInt32)inData->inReplyTo;
-      if (inReplyTo != 0)
+      sbyte * inReplyTo = inData->inReplyTo;
+      if (inReplyTo != null)
       {
-        mInReplyTo = new String((sbyte *)inReplyTo);
+        mInReplyTo = new String(inReplyTo);
       }
-      UInt32 messageID = (UInt32)inData->messageID;
-      if (messageID != 0)
+      sbyte * messageID = inData->messageID;
+      if (messageID != null)
       {
-        mMessageID = new String((sbyte *)messageID);
+        mMessageID = new String(messageID);
       }
     }
   }
@@ -1186,10 +1187,10 @@ namespace Beldevia.Imap
       mSections = null;
       mBody = null;
       mBodyStructure = null;
-      UInt32 internalDate = (UInt32)inResponse->internalDate;
-      if (internalDate != 0)
+      sbyte * internalDate = inResponse->internalDate;
+      if (internalDate != null)
       {
-        mInternalDate = new String((sbyte *)internalDate);
+        mInternalDate = new String(internalDate);
       }
       // Each RFC822 part is copied only when its data pointer is non-null, so an unrequested part
       // stays null rather than becoming an empty array.
@@ -1306,6 +1307,20 @@ namespace Beldevia.Imap
     {
       mString = inString;
       mSelector = 1;
+    }
+
+    /// <summary>
+    /// Gives the session the data: the selector (0 flags and options, 1 the store string), and
+    /// the string, valid until the next call or Dispose.
+    /// </summary>
+    internal     unsafe UInt32 GetCData(ref Flags outFlags, ref UInt32 outOptions, ref IntPtr outString)
+    {
+      ClearCData();
+      mData = (IntPtr)Module1.Ansi(mString);
+      outFlags = mFlags;
+      outOptions = mOptions;
+      outString = mData;
+      return mSelector;
     }
 
     /// <summary>
@@ -1579,7 +1594,7 @@ namespace Beldevia.Imap
         Marshal.FreeHGlobal(mSearchingString2);
       }
       mSearchingString2 = IntPtr.Zero;
-      NativeMethods.BeldeviaFree(mCSearchingKeys);
+      Module1.BeldeviaFree(mCSearchingKeys);
       mCSearchingKeys = null;
     }
 
@@ -1745,7 +1760,7 @@ namespace Beldevia.Imap
         Marshal.FreeHGlobal(mSearchingCriteria);
       }
       mSearchingCriteria = IntPtr.Zero;
-      NativeMethods.BeldeviaFree(mSearchingKeys);
+      Module1.BeldeviaFree(mSearchingKeys);
       mSearchingKeys = null;
     }
     /// <summary>

@@ -7,6 +7,13 @@ namespace Beldevia.Mime
         unsafe internal ContactList(BeldeviaOpaqueContactList *inContact) : base(inContact)
         {
         }
+        unsafe internal ContactList(uint inContact) : base((BeldeviaOpaqueContactList*)inContact)
+        {
+        }
+        unsafe public ContactList()
+            : base((BeldeviaOpaqueContactList*)Module1.Add(new System.Collections.Generic.List<MimeKit.InternetAddress>()))
+        {
+        }
         public void AddContact(String inName, String inAddress)
         {
             AddContact(inName, inAddress, 0);

@@ -8,6 +8,20 @@ namespace Beldevia.Mime
             : base(inContentField)
         {
         }
+        unsafe internal ContentField(uint inContentField)
+            : base((BeldeviaOpaqueContentField*)inContentField)
+        {
+        }
+        /// <summary>
+        /// A field with the given value, such as "multipart/mixed" or "attachment", or null.
+        /// </summary>
+        unsafe public ContentField(String inValue, uint inOptions)
+            : base((BeldeviaOpaqueContentField*)Module1.Add(new ContentFieldData { Value = inValue }))
+        {
+        }
+        public ContentField(String inValue) : this(inValue, 0)
+        {
+        }
         private void ReleaseResources()
         {
         }

@@ -12,6 +12,9 @@ namespace Beldevia.Mime
         unsafe private sbyte *mTextPtr;
         private byte[] mText;
         private UInt32 mCharacterSet;
+        public PlainTextPartData()
+        {
+        }
         unsafe internal PlainTextPartData(BeldeviaPartData *inPartData) : 
             base(inPartData)
         {
@@ -113,6 +116,29 @@ namespace Beldevia.Mime
         unsafe private sbyte *mHtmlPtr;
         private byte[] mHtml;
 
+        public HtmlTextPartData()
+        {
+        }
+        unsafe internal HtmlTextPartData(BeldeviaPartData *inPartData) : 
+            base(inPartData)
+        {
+            bool success = false;
+            try
+            {
+                if (inPartData->mDataType != (int)PartDataType.HtmlText)
+                    throw new Exception((int)ERRORCODE.INTERNAL_ERROR);
+
+                mHtml = new byte[inPartData->length];
+                System.Runtime.InteropServices.Marshal.Copy(new IntPtr(inPartData->bytes), mHtml, 0, inPartData->length);
+                success = true; 
+            }
+            finally
+            {
+                if (!success)
+                    base.Dispose(true);
+            }
+        }
+
         unsafe private void  ReleaseResources()
         {
             Module1.BeldeviaDeallocateBeldeviaPartData((void *)mHtmlPtr);
@@ -122,12 +148,10 @@ namespace Beldevia.Mime
             get { return mHtml; }
             set { mHtml = value; }
         }
-        /// <summary>
-        /// Writes no mDataType, so the base or the caller decides what type the struct has.
-        /// </summary>
         internal unsafe override BeldeviaPartData* op_Implicit(BeldeviaPartData * s)
         {
             base.op_Implicit(s);
+            s->mDataType = (int)PartDataType.HtmlText;
 
             // Frees the buffer from the last call first, so repeated conversions each keep only
             // one live buffer.
@@ -172,6 +196,9 @@ namespace Beldevia.Mime
     {
         private string mText;
         unsafe private IntPtr mTextPtr;
+        public UnicodeTextPartData()
+        {
+        }
         unsafe internal UnicodeTextPartData(BeldeviaPartData* inPartData) : 
             base(inPartData)
         {
@@ -241,12 +268,17 @@ namespace Beldevia.Mime
     }
 
     /// <summary>
-    /// Copies raw data from native memory on construction. It has no op_Implicit override and no
-    /// release step, so it holds only managed memory.
+    /// Copies raw data from native memory on construction, and builds a native copy that is owned
+    /// by this object.
     /// </summary>
     public class DataPartData : PartData
     {
         private byte[] mData;
+        unsafe private sbyte *mDataPtr;
+
+        public DataPartData()
+        {
+        }
 
         unsafe internal DataPartData(BeldeviaPartData* inPartData) : 
             base(inPartData)
@@ -276,9 +308,29 @@ namespace Beldevia.Mime
             set { mData = value; }
         }
 
+        unsafe internal override BeldeviaPartData* op_Implicit(BeldeviaPartData * s)
+        {
+            base.op_Implicit(s);
+            s->mDataType = (int)PartDataType.BasePart;
+            Module1.BeldeviaDeallocateBeldeviaPartData((void *)mDataPtr);
+            mDataPtr = (sbyte*)Module1.BeldeviaMalloc((uint)mData.Length);
+            System.Runtime.InteropServices.Marshal.Copy(mData, 0, new IntPtr(mDataPtr), mData.Length);
+            s->bytes = (char*)mDataPtr;
+            s->length = mData.Length;
+            return s;
+        }
         unsafe internal override void ProcessWithEnumerator(MessagePart part, MessagePartEnumerator inEnumerator)
         {
                 inEnumerator.OnDataPartInternal(part, this);
+        }
+        unsafe protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Module1.BeldeviaDeallocateBeldeviaPartData((void *)mDataPtr);
+                mDataPtr = null;
+            }
+            base.Dispose(disposing);
         }
     }
 
@@ -289,6 +341,9 @@ namespace Beldevia.Mime
     {
         private String mFilePath;
         unsafe private IntPtr mFilePathPtr;
+        public FilePartData()
+        {
+        }
         unsafe internal FilePartData(BeldeviaPartData* inPartData) : 
             base(inPartData)
         {
@@ -362,6 +417,25 @@ namespace Beldevia.Mime
         private MessagePart[] mMsgs;
         unsafe private BeldeviaOpaqueMessagePart** mSubParts;
 
+        public CompositePartData()
+        {
+        }
+        /// <summary>
+        /// Each sub part handle is taken over by a new MessagePart.
+        /// </summary>
+        unsafe internal CompositePartData(BeldeviaPartData *inPartData) : 
+            base(inPartData)
+        {
+            if (inPartData->mDataType != (int)PartDataType.CompositePart)
+            {
+                base.Dispose(true);
+                throw new Exception((int)ERRORCODE.INTERNAL_ERROR);
+            }
+            mMsgs = new MessagePart[inPartData->numParts];
+            for (int i = 0; i < mMsgs.Length; i++)
+                mMsgs[i] = new MessagePart(inPartData->parts[i]);
+        }
+
         unsafe private void  ReleaseResources()
         {
                 Module1.BeldeviaDeallocateBeldeviaPartData((void *)mSubParts);
@@ -386,13 +460,12 @@ namespace Beldevia.Mime
 
                 uint size;
                 uint thesize = (uint)mMsgs.Length;
-                // Each slot is counted as 4 bytes, which matches 32-bit pointers. Beyond
-                // uint.MaxValue / 4 entries, the size is clamped to uint.MaxValue so the
-                // multiplication cannot wrap.
-                if (thesize > uint.MaxValue / 4L)
+                // Each slot is counted at the size of a pointer. Beyond uint.MaxValue / that size
+                // entries, the size is clamped to uint.MaxValue so the multiplication cannot wrap.
+                if (thesize > uint.MaxValue / (uint)sizeof(void*))
                     size = uint.MaxValue;
                 else
-                    size = thesize * 4;
+                    size = thesize * (uint)sizeof(void*);
 
                 mSubParts = (BeldeviaOpaqueMessagePart**)Module1.BeldeviaMalloc(size);
                 for (int i = 0; i < mMsgs.Length; i++)

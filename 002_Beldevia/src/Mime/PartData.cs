@@ -26,9 +26,8 @@ namespace Beldevia.Mime
 			uint anEncoded;
 
 			// A zero field means the native part has no value; the managed field then stays null.
-			anEncoded = (uint)inPartData->mContentIDEncoded;
-			if (anEncoded != 0)
-				this.mContentID = new string((sbyte*)anEncoded);
+			if (inPartData->mContentIDEncoded != null)
+				this.mContentID = new string(inPartData->mContentIDEncoded);
 
 			anEncoded = (uint)inPartData->mContentTypeEncoded;
 			if (anEncoded != 0)
@@ -56,6 +55,22 @@ namespace Beldevia.Mime
 		}
 
 		internal abstract void ProcessWithEnumerator(MessagePart p, MessagePartEnumerator anEmum);
+
+		/// <summary>
+		/// Fills the fields that every part has: the content ID, kept in mContentIDPtr until the
+		/// next call or Dispose, the content type and disposition handles and the encoding.
+		/// </summary>
+		internal virtual unsafe BeldeviaPartData* op_Implicit(BeldeviaPartData* s)
+		{
+			ReleaseContentID();
+			if (mContentID != null)
+				mContentIDPtr = (IntPtr)Module1.Ansi(mContentID);
+			s->mContentIDEncoded = (sbyte*)mContentIDPtr;
+			s->mContentTypeEncoded = mContentType == null ? null : (BeldeviaOpaqueContentField*)mContentType.Handle;
+			s->mContentDispositionEncoded = mContentDisposition == null ? null : (BeldeviaOpaqueContentField*)mContentDisposition.Handle;
+			s->mEncoding = mEncoding;
+			return s;
+		}
 
 		public string ContentID
 		{

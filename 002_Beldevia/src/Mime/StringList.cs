@@ -12,6 +12,19 @@ namespace Beldevia.Mime
 		internal unsafe StringList( BeldeviaOpaqueStringList* inStringList ) : base ( inStringList ) {
 		}
 
+		internal unsafe StringList( uint inStringList ) : base ( (void*)inStringList ) {
+		}
+
+		internal unsafe StringList( System.IntPtr inStringList ) : base ( (void*)inStringList ) {
+		}
+
+		/// <summary>
+		/// A new list holding the strings of inStringList.
+		/// </summary>
+		public unsafe StringList( StringList inStringList )
+			: base ( Module1.Add( new System.Collections.Generic.List<string>( Module1.Get<System.Collections.Generic.List<string>>( inStringList.mObject ) ) ) ) {
+		}
+
 		private void DefaultCtor()
 		{
 		}
