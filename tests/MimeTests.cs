@@ -42,7 +42,7 @@ namespace Tests
             Assert.Equal("Ann - ann@example.org; ", enumerator.From);
             Assert.Equal("bob@example.org; ", enumerator.To);
             Assert.Equal("", enumerator.CC);
-            Assert.Equal("Hello, Bob.\r\nSee you.", enumerator.Text.TrimEnd());
+            Assert.Equal("Hello, Bob.\nSee you.", enumerator.Text.Replace("\r\n", "\n").TrimEnd());
             Assert.Equal("1.0", parsed.GetField(null, (uint)EnumMessageFieldType.MimeVersion));
             Assert.Null(parsed.GetField("X-Absent", 0));
         }

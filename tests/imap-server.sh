@@ -21,7 +21,7 @@ chown dovecot:dovecot "$dir/mail"
 
 # A self-signed certificate for 127.0.0.1 and localhost, trusted by the machine and by Mono.
 openssl req -x509 -newkey rsa:2048 -nodes -days 30 -subj "/CN=127.0.0.1" \
-  -addext "subjectAltName=IP:127.0.0.1,DNS:localhost" \
+  -addext "subjectAltName=IP:127.0.0.1,DNS:127.0.0.1,DNS:localhost" \
   -keyout "$dir/key.pem" -out "$dir/cert.pem" 2>/dev/null
 cp "$dir/cert.pem" /usr/local/share/ca-certificates/beldevia-test-imap.crt
 update-ca-certificates >/dev/null 2>&1

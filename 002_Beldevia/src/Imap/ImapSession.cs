@@ -502,7 +502,7 @@ namespace Beldevia.Imap
         }
         else
         {
-          foreach (IMailFolder folder in client.GetFolders(client.PersonalNamespaces[0], false))
+          foreach (IMailFolder folder in client.GetFolders(Personal(), false))
           {
             String any = Regex.Escape(folder.DirectorySeparator.ToString());
             String expression = "^" + Regex.Escape(pattern).Replace(@"\*", ".*").Replace("%", "[^" + any + "]*") + "$";
@@ -897,9 +897,21 @@ namespace Beldevia.Imap
       });
     }
 
+    /// <summary>
+    /// The personal namespace, which the server names once the session is authenticated.
+    /// </summary>
+    private FolderNamespace Personal()
+    {
+      if (!Client.IsAuthenticated)
+      {
+        throw new CallNotInContextException();
+      }
+      return Client.PersonalNamespaces[0];
+    }
+
     private IMailFolder Root()
     {
-      return Client.GetFolder(Client.PersonalNamespaces[0]);
+      return Client.GetFolder(Personal());
     }
 
     /// <summary>

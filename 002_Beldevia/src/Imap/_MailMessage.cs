@@ -1069,6 +1069,16 @@ namespace Beldevia.Imap
       }
     }
     private FetchEnvelopeData mEnvelope;
+    /// <summary>
+    ///   <para>  Envelope of message </para>
+    /// </summary>
+    public  FetchEnvelopeData Envelope
+    {
+      get
+      {
+        return mEnvelope;
+      }
+    }
     private String mInternalDate;
     /// <summary>
     ///   <para>  Internal date of message </para>
