@@ -107,7 +107,7 @@ namespace Tests
             Assert.Equal((int)ResultCodes.ConnectFailed, error.ErrorCode);
 
             server.Session.Connect(Server.Host, Server.PlainPort);
-            Assert.Throws<CommandFailedException>(() => server.Session.Authenticate(Server.User, "wrong", 0));
+            Assert.Throws<CommandFailedException>(() => server.Session.Authenticate(Server.User, "wrong", (uint)EnumImapAuthModes.Plain));
             Assert.StartsWith("error 1 ", server.Log[server.Log.Count - 1]);
             Assert.IsType<CallNotInContextException>(Record.Exception(() => server.Session.ListMailboxes("", "*")));
 

@@ -39,6 +39,7 @@ default_internal_user = dovecot
 first_valid_uid = $(id -u dovecot)
 disable_plaintext_auth = no
 auth_mechanisms = plain login cram-md5
+auth_failure_delay = 0
 ssl = yes
 ssl_cert = <$dir/cert.pem
 ssl_key = <$dir/key.pem
@@ -55,6 +56,9 @@ passdb {
 userdb {
   driver = static
   args = uid=dovecot gid=dovecot home=$dir/mail/%u
+}
+protocol imap {
+  mail_max_userip_connections = 500
 }
 service imap-login {
   inet_listener imap {
