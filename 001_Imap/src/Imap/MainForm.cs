@@ -112,7 +112,10 @@ namespace Imap
                 }
             }
             e.Item = mLastRetriveFolderItem;
-            e.Item.ForeColor = mFolderItemColor;
+            // The colour is set only when it changes: Mono's list view repaints the item on every
+            // set, and the repaint asks for the item again.
+            if (e.Item.ForeColor != mFolderItemColor)
+                e.Item.ForeColor = mFolderItemColor;
         }
 
         /// <summary>
@@ -194,15 +197,20 @@ namespace Imap
                         else
                         {
                             // Headers for this row have not arrived yet, so a blank row is shown;
-                            // CacheVirtualItems fills it in on a later paint.
+                            // CacheVirtualItems fills it in on a later paint. The blank row is not
+                            // kept for its index, since Mono asks for rows before their cache.
                             mLastRetriveMsgItem = new ListViewItem("");
                             mMsgItemColor = Color.Black;
+                            mLastRetriveMsgIndex = -1;
                         }
                     }
                 }
              }
             e.Item = mLastRetriveMsgItem;
-            e.Item.ForeColor = mMsgItemColor;
+            // The colour is set only when it changes: Mono's list view repaints the item on every
+            // set, and the repaint asks for the item again.
+            if (e.Item.ForeColor != mMsgItemColor)
+                e.Item.ForeColor = mMsgItemColor;
         }
 
         private void buttonGet_Click(object sender, System.EventArgs e)
@@ -602,12 +610,14 @@ namespace Imap
 
         /// <summary>
         /// The selected row takes precedence over the focused row. Returns null when no row
-        /// applies, the name is empty or the folder is not in the handler's list.
+        /// applies, the name is empty, the folder is not in the handler's list or nothing is
+        /// connected yet (Mono's list view asks for its cache before any row exists).
         /// </summary>
         private ImapFolder GetActiveMailbox()
         {
-            if (((mResponseHandler.FoldersCount > 0) && (listViewMailboxes.FocusedItem != null)) ||
-                (listViewMailboxes.SelectedIndices.Count > 0))
+            if ((mResponseHandler != null) &&
+                (((mResponseHandler.FoldersCount > 0) && (listViewMailboxes.FocusedItem != null)) ||
+                (listViewMailboxes.SelectedIndices.Count > 0)))
             {
                 string folderName;
                 if (listViewMailboxes.SelectedIndices.Count > 0)
