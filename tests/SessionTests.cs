@@ -333,6 +333,7 @@ namespace Tests
             Assert.Equal((uint)EnumImapMailboxAttributes.NoselectAttribute, server.Lists[0].Attributes & (uint)EnumImapMailboxAttributes.StandardAttibutesMask);
             name = parent;
 
+            server.Session.SelectMailbox(name + "/renamed", 0);
             server.Session.DeleteMailbox(name + "/renamed");
             server.Lists.Clear();
             server.Log.Clear();

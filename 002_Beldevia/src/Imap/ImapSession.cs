@@ -946,7 +946,9 @@ namespace Beldevia.Imap
         IMailFolder folder = Client.GetFolder(inName);
         if (folder == mSelected)
         {
+          // Closed first: a server may drop the connection when its selected mailbox goes.
           Watch(null);
+          folder.Close(false);
         }
         folder.Delete();
       });
