@@ -67,6 +67,10 @@ namespace Imap
             mLastRetriveMsgIndex = -1;
             // Same as the message cache: -1 forces the first mailbox item to be built.
             mLastRetriveFolderIndex = -1;
+            // Blank rows until the first items are built: Mono's list views ask for rows while
+            // no mailbox is selected.
+            mLastRetriveMsgItem = new ListViewItem("");
+            mLastRetriveFolderItem = new ListViewItem("");
 		}
 
         private void buttonClose_Click(object sender, System.EventArgs e)
@@ -645,10 +649,12 @@ namespace Imap
         public uint MailboxesNumber
         {
             // Setting the size to 0 and switching the view away and back makes the control drop
-            // its drawn rows and request every item again, even when the count is unchanged.
+            // its drawn rows and request every item again, even when the count is unchanged; the
+            // one-item cache is emptied too, so those requests rebuild their rows.
             set
             {
                 listViewMailboxes.VirtualListSize = 0;
+                mLastRetriveFolderIndex = -1;
                 listViewMailboxes.View = View.List;
                 listViewMailboxes.VirtualListSize = (int)value;
                 listViewMailboxes.View = View.Details;
@@ -666,6 +672,7 @@ namespace Imap
             set
             {
                 listViewMessages.VirtualListSize = 0;
+                mLastRetriveMsgIndex = -1;
                 listViewMessages.View = View.List;
                 listViewMessages.VirtualListSize = (int)value;
                 listViewMessages.View = View.Details;
