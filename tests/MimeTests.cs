@@ -48,6 +48,18 @@ namespace Tests
         }
 
         [Fact]
+        public void PlainTextKeepsItsCharset()
+        {
+            Common.MessageComposer composer = new Common.MessageComposer();
+            composer.SetText(new byte[] { 0x63, 0x61, 0x66, 0xE9 }, (uint)EnumMessageCharset.ISO8859_1);
+            Message message = composer.ComposeMessage(Contacts("ann@example.org"), null, null, null, null, "charset");
+            Common.MessagePartEnumerator enumerator = new Common.MessagePartEnumerator(new Message(Bytes(message)));
+            enumerator.Enumerate();
+            Assert.Equal("caf\u00e9", enumerator.Text.TrimEnd());
+            Assert.Contains("charset=iso-8859-1", Encoding.ASCII.GetString(Bytes(message)));
+        }
+
+        [Fact]
         public void PartsOfEveryKindParseBackIntoTheSameTree()
         {
             string file = Path.GetTempFileName();

@@ -99,6 +99,7 @@ namespace Common
 				kData.ContentDisposition = null;
 				kData.Encoding = 0;
 				kData.CharacterSet = inCharacterSet;
+				kData.Text = inPlainText;
 			mTextPart = new Beldevia.Mime.MessagePart(kData, 0);
 		}
 		
