@@ -121,11 +121,11 @@ namespace Tests
         {
             Server server = new Server();
             string parent = server.NewMailbox();
-            server.Session.CreateMailbox(parent + "/child/leaf");
+            server.Session.CreateMailbox(parent + "/child/läf");
             server.Session.ListMailboxes("", "*", 0);
             ListResponse inbox = server.Lists.Find(r => r.MailboxName == "INBOX");
             Assert.Equal('/', inbox.Delimiter);
-            Assert.Contains(server.Lists, r => r.MailboxName == parent + "/child/leaf");
+            Assert.Contains(server.Lists, r => r.MailboxName == parent + "/child/läf");
             ListResponse top = server.Lists.Find(r => r.MailboxName == parent);
             Assert.Equal((uint)EnumImapMailboxAttributes.HasChildren, top.Attributes & (uint)EnumImapMailboxAttributes.ChildrenAttibutesMask);
 
@@ -134,7 +134,7 @@ namespace Tests
             Assert.Equal(new[] { parent + "/child" }, server.Lists.ConvertAll(r => r.MailboxName));
 
             server.Lists.Clear();
-            server.Session.ListMailboxes("", parent + "/child/leaf");
+            server.Session.ListMailboxes("", parent + "/child/läf");
             server.Session.ListMailboxes("", parent + "/absent");
             ListResponse leaf = Assert.Single(server.Lists);
             Assert.Equal((uint)EnumImapMailboxAttributes.HasNoChildren, leaf.Attributes);
@@ -231,7 +231,7 @@ namespace Tests
             Common.MessageComposer composer = new Common.MessageComposer();
             composer.UnicodeText = "0123456789";
             composer.AddAttachmentFromData(new byte[] { 1, 2, 3 }, "a.bin");
-            Message message = composer.ComposeMessage(MimeTests.Contacts("Ann <ann@example.org>"), null, MimeTests.Contacts("bob@example.org"), null, null, "structure");
+            Message message = composer.ComposeMessage(MimeTests.Contacts("Ann <ann@example.org>"), null, MimeTests.Contacts("bob@example.org"), null, null, "structure ü");
             server.Session.AppendMessage(mailbox, null, null, ref message);
             server.Session.SelectMailbox(mailbox, 0);
 
@@ -242,7 +242,7 @@ namespace Tests
             server.Session.Fetch(ref set, ref data);
             FetchResponse response = server.Fetches[0];
 
-            Assert.Equal("structure", response.Envelope.Subject);
+            Assert.Equal("structure ü", response.Envelope.Subject);
             Assert.Equal("Ann", response.Envelope.From.GetName(0));
             Assert.Equal("bob@example.org", response.Envelope.To.GetAddress(0));
             Assert.Equal(0u, response.Envelope.CC.GetCount());
