@@ -116,6 +116,23 @@ namespace Beldevia
 		}
 
 		/// <summary>
+		/// A native copy of inData, recorded in ioBuffers for Free.
+		/// </summary>
+		internal static void* Copy(byte[] inData, List<IntPtr> ioBuffers)
+		{
+			void* data = BeldeviaMalloc((uint)inData.Length);
+			ioBuffers.Add((IntPtr)data);
+			Marshal.Copy(inData, 0, (IntPtr)data, inData.Length);
+			return data;
+		}
+
+		internal static void Free(List<IntPtr> inBuffers)
+		{
+			foreach (IntPtr buffer in inBuffers)
+				BeldeviaFree((void*)buffer);
+		}
+
+		/// <summary>
 		/// Copies inString into the shared result buffer; null stays null.
 		/// </summary>
 		private static char* Text(string inString)

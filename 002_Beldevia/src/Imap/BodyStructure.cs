@@ -64,7 +64,7 @@ namespace Beldevia.Imap
           }
           finally
           {
-            ImapSession.Free(buffers);
+            Module1.Free(buffers);
           }
         }
       }

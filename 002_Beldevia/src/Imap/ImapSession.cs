@@ -193,14 +193,6 @@ namespace Beldevia.Imap
       return text;
     }
 
-    internal static unsafe void Free(List<IntPtr> inBuffers)
-    {
-      foreach (IntPtr buffer in inBuffers)
-      {
-        Module1.BeldeviaFree((void *)buffer);
-      }
-    }
-
     private static UInt32 StandardFlags(MessageFlags inFlags)
     {
       UInt32 flags = 0;
@@ -415,7 +407,7 @@ namespace Beldevia.Imap
       }
       finally
       {
-        Free(buffers);
+        Module1.Free(buffers);
       }
     }
 
@@ -550,7 +542,7 @@ namespace Beldevia.Imap
       }
       finally
       {
-        Free(buffers);
+        Module1.Free(buffers);
       }
     }
 
@@ -731,14 +723,6 @@ namespace Beldevia.Imap
       }
     }
 
-    private static unsafe byte * Copy(byte[] inData, List<IntPtr> ioBuffers)
-    {
-      byte * data = (byte *)Module1.BeldeviaMalloc((UInt32)inData.Length);
-      ioBuffers.Add((IntPtr)data);
-      Marshal.Copy(inData, 0, (IntPtr)data, inData.Length);
-      return data;
-    }
-
     private unsafe void FetchOne(IMailFolder inFolder, int inIndex, List<FetchItem> inItems, IMessageSummary inSummary)
     {
       if (ProcessFetch == null)
@@ -763,7 +747,7 @@ namespace Beldevia.Imap
             byte[] bytes = Download(inFolder, inIndex, sRfc822Sections[item.Selector - 3], null);
             BeldeviaRFC822Data * target = attribute == EnumImapFetchAttribute.RFC822 ? &data.rfc822 :
               attribute == EnumImapFetchAttribute.RFC822Header ? &data.rfc822Header : &data.rfc822Text;
-            target->data = Copy(bytes, buffers);
+            target->data = (byte *)Module1.Copy(bytes, buffers);
             target->length = bytes.Length;
           }
           else if (inSummary == null)
@@ -812,7 +796,7 @@ namespace Beldevia.Imap
             data.sections[i].section = Ansi(sections[i].Section ?? "", buffers);
             data.sections[i].dataOrigin = String.IsNullOrEmpty(sections[i].Partial) ?
               (UInt32)EnumImapUndefinedOriginValue.UndefinedOriginValue : UInt32.Parse(sections[i].Partial.Split('.')[0]);
-            data.sections[i].data = Copy(bytes, buffers);
+            data.sections[i].data = (byte *)Module1.Copy(bytes, buffers);
             data.sections[i].dataLength = bytes.Length;
           }
         }
@@ -820,7 +804,7 @@ namespace Beldevia.Imap
       }
       finally
       {
-        Free(buffers);
+        Module1.Free(buffers);
       }
     }
 

@@ -215,9 +215,7 @@ namespace Beldevia.Mime
 						theData.mDataType = (int)PartDataType.BasePart;
 						theBytes = Decoded( theEntity );
 					}
-					theData.bytes = (char*)Module1.BeldeviaMalloc( (uint)theBytes.Length );
-					theBuffers.Add( (IntPtr)theData.bytes );
-					Marshal.Copy( theBytes, 0, (IntPtr)theData.bytes, theBytes.Length );
+					theData.bytes = (char*)Module1.Copy( theBytes, theBuffers );
 					theData.length = theBytes.Length;
 					if ( theData.mDataType == (int)PartDataType.HtmlText )
 						outData = new HtmlTextPartData( &theData );
@@ -227,8 +225,7 @@ namespace Beldevia.Mime
 			}
 			finally
 			{
-				foreach ( IntPtr theBuffer in theBuffers )
-					Module1.BeldeviaFree( (void*)theBuffer );
+				Module1.Free( theBuffers );
 			}
 		}
 
