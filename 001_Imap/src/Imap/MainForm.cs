@@ -506,14 +506,14 @@ namespace Imap
             
             toolStripProgressBarPercent.Value = 0;
             // Percent of the transfer done, e.g. 512 of 2048 bytes gives 100 * 512 / 2048 = 25.
-            int pos = (int)(100u * e.TransferedSize) / (int)e.TotalSize;
+            int pos = (int)(100UL * e.TransferedSize / e.TotalSize);
             toolStripProgressBarPercent.Value = pos;
         }
 
         private void mailit_OnDataReceived(object sender, Beldevia.DataEventArgs e)
         {
             toolStripProgressBarPercent.Value = 0;
-            int pos = (int)(100u * e.TransferedSize) / (int)e.TotalSize;
+            int pos = (int)(100UL * e.TransferedSize / e.TotalSize);
             toolStripProgressBarPercent.Value = pos;
         }
 
