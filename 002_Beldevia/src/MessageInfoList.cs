@@ -65,9 +65,10 @@ namespace Beldevia
 		{
 			if( disposing )
 			{
-				// Releases only when disposing is true; mObject is not cleared afterwards, so a
-				// second Dispose releases the same pointer again.
+				// Releases only when disposing is true; mObject is cleared afterwards, so a second
+				// Dispose releases nothing.
 				Module1.BeldeviaObjectRelease( mObject );
+				mObject = null;
 			}
 		}
 

@@ -22,8 +22,7 @@ namespace Beldevia
     {
       unsafe
       {
-        // The pointer is not cleared after release, so the release call can run both here and in
-        // Dispose.
+        // Dispose clears the pointer after its release, so the release call runs only once.
         Module1.BeldeviaObjectRelease(mObject);
       }
     }
@@ -37,6 +36,7 @@ namespace Beldevia
         unsafe
         {
           Module1.BeldeviaObjectRelease(mObject);
+          mObject = null;
         }
       }
     }

@@ -108,9 +108,11 @@ namespace Beldevia.Mime
 			ContactList theList = new ContactList();
 			
 			try {
-				// On success this replaces the empty list made above. On failure the empty list is
-				// kept and gets one fallback entry, so OnContacts still sees the field.
-				theList = mMessage.CopyContactList( inOptions );
+				// On success this replaces the empty list made above, which is released. On failure
+				// the empty list is kept and gets one fallback entry, so OnContacts still sees the field.
+				ContactList theCopy = mMessage.CopyContactList( inOptions );
+				theList.Dispose( );
+				theList = theCopy;
 			}
 			catch( Exception )
 			{
@@ -262,13 +264,15 @@ namespace Beldevia.Mime
 		///---------------------------------------------------------------------------
 		protected virtual void Dispose( bool disposing )
 		{
+			if ( disposing && mMessage != null )
+				mMessage.Dispose( );
 		}
 
 		public void Dispose()
 		{
 			// Perform tasks for disposing of managed and unmanaged resources.
 			Dispose( true );
-			// Dispose(bool) is empty here; subclasses that own resources must override it.
+			// Dispose(bool) releases the message wrapper; subclasses that own more must override it.
 			System.GC.SuppressFinalize( this );
 		}
 	}
