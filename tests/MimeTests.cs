@@ -66,7 +66,7 @@ namespace Tests
             File.WriteAllBytes(file, new byte[] { 1, 2, 3, 4 });
             Common.MessageComposer composer = new Common.MessageComposer();
             composer.UnicodeText = "plain text";
-            composer.Html = "<p>html <img src=\"cid:logo@x\"></p>";
+            composer.Html = "<p>html café <img src=\"cid:logo@x\"></p>";
             composer.AddInlineFromData(new byte[] { 9, 8, 7 }, "logo.png", "logo@x");
             composer.AddAttachmentFromData(Encoding.ASCII.GetBytes("report"), "report.txt");
             composer.AddAttachmentFromFile("data.bin", file);
@@ -75,7 +75,7 @@ namespace Tests
             Common.MessagePartEnumerator enumerator = new Common.MessagePartEnumerator(parsed);
             enumerator.Enumerate();
             Assert.Equal("plain text", enumerator.Text);
-            Assert.Equal("<p>html <img src=\"cid:logo@x\"></p>", enumerator.Html);
+            Assert.Equal("<p>html café <img src=\"cid:logo@x\"></p>", enumerator.Html);
             Assert.Equal(3, enumerator.AttachmentsCount);
             string[] names = { "logo.png", "report.txt", "data.bin" };
             byte[][] contents = { new byte[] { 9, 8, 7 }, Encoding.ASCII.GetBytes("report"), new byte[] { 1, 2, 3, 4 } };

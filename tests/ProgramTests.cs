@@ -110,31 +110,38 @@ namespace Tests
         public void DeletedMarksAndExpungeRenumberTheFolder()
         {
             string name = mServer.NewMailbox();
-            mServer.Append(name, "a");
-            mServer.Append(name, "b");
-            mServer.Append(name, "c");
+            foreach (string subject in new[] { "a", "b", "c", "d" })
+                mServer.Append(name, subject);
+            // Selected again, no message is \Recent, so removing \Deleted leaves no flag at all;
+            // message 1 is never fetched.
+            Select(name);
             ImapFolder folder = Select(name);
-            FetchLikeMainForm(mServer, Server.Set(1, 2, 3), 1, 4, 9);
+            FetchLikeMainForm(mServer, Server.Set(2, 3, 4), 1, 4, 9);
 
-            ImapSequenceSet marked = Server.Set(folder.GetMessageDataAtIndex(1).Uid, folder.GetMessageDataAtIndex(2).Uid);
+            ImapSequenceSet marked = Server.Set(folder.GetMessageDataAtIndex(2).Uid, folder.GetMessageDataAtIndex(3).Uid);
             folder.SelectedForDeletion = marked;
             mServer.Session.Store(ref marked, new StoreMessageData(new Flags(4u), 1u), 1u);
-            Assert.Equal(4u, folder.GetMessageDataAtIndex(1).Flags & 4u);
-            Assert.True(folder.IsMarkedForDeletion(2));
-            Assert.False(folder.IsMarkedForDeletion(3));
+            Assert.Equal(4u, folder.GetMessageDataAtIndex(2).Flags & 4u);
+            FetchLikeMainForm(mServer, Server.Set(2), 6);
+            Assert.Equal(4u, folder.GetMessageDataAtIndex(2).Flags & 4u);
+            Assert.True(folder.IsMarkedForDeletion(3));
+            Assert.False(folder.IsMarkedForDeletion(4));
+            Assert.False(folder.IsMarkedForDeletion(1));
 
-            ImapSequenceSet unmarked = Server.Set(folder.GetMessageDataAtIndex(2).Uid);
+            ImapSequenceSet unmarked = Server.Set(folder.GetMessageDataAtIndex(3).Uid);
             folder.SelectedForDeletion.RemoveSequenceSet(ref unmarked);
             mServer.Session.Store(ref unmarked, new StoreMessageData(new Flags(4u), 2u), 1u);
-            Assert.False(folder.IsMarkedForDeletion(2));
+            Assert.False(folder.IsMarkedForDeletion(3));
+            Assert.Equal(0u, folder.GetMessageDataAtIndex(3).Flags);
 
             ImapSequenceSet deleteSet = folder.SelectedForDeletion;
             mServer.Session.Expunge(ref deleteSet);
             folder.FlushSelectedForDeletion();
-            Assert.Equal(2u, folder.Exists);
-            Assert.Equal(2u, folder.GetMessageDataAtIndex(1).Uid);
-            Assert.Equal("c", folder.GetMessageDataAtIndex(2).Message.GetField(null, 7));
-            Assert.Null(folder.GetMessageDataAtIndex(3));
+            Assert.Equal(3u, folder.Exists);
+            Assert.Null(folder.GetMessageDataAtIndex(1));
+            Assert.Equal(3u, folder.GetMessageDataAtIndex(2).Uid);
+            Assert.Equal("d", folder.GetMessageDataAtIndex(3).Message.GetField(null, 7));
+            Assert.Null(folder.GetMessageDataAtIndex(4));
         }
     }
 }

@@ -297,10 +297,10 @@ namespace Common
             MessagePart         inPart,
             HtmlTextPartData    inPartData)
         {
-            // Decodes the HTML as ASCII whatever the part's charset, so bytes above 127 come out
-            // as '?'. Only the last HTML part is kept.
-            ASCIIEncoding ascii_encoder = new ASCIIEncoding();
-            mHtmlPart = ascii_encoder.GetString(inPartData.Html);
+            // The part data holds the HTML as UTF-8, whatever the part's charset was. Only the
+            // last HTML part is kept.
+            UTF8Encoding utf8_encoder = new UTF8Encoding();
+            mHtmlPart = utf8_encoder.GetString(inPartData.Html);
         }
 
 

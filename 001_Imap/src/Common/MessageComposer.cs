@@ -129,9 +129,8 @@ namespace Common
 					kData.ContentType = null;
 					kData.ContentDisposition = null;
 					kData.Encoding = 0;
-					// ASCIIEncoding turns every character outside 0-127 into '?'. Any HTML that is
-					// not ASCII loses those characters.
-					ASCIIEncoding kEncoding = new ASCIIEncoding();
+					// The HTML goes to the part as UTF-8, which keeps every character.
+					UTF8Encoding kEncoding = new UTF8Encoding();
 					kData.Html = kEncoding.GetBytes(value);
 				mkHtmlPart = new Beldevia.Mime.MessagePart(kData, 0);
 			}

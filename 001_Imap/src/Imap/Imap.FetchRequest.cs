@@ -60,10 +60,9 @@ namespace Imap
         {
             set
             {
-                // Zero flags or a zero UID in a response leave the stored values unchanged, so a
-                // partial fetch keeps the earlier data. Flags can therefore never be cleared back
-                // to zero here.
-                if (value.MessageFlags.StandardFlags != 0)
+                // Flags left undefined (not fetched) or a zero UID in a response leave the stored
+                // values unchanged, so a partial fetch keeps the earlier data; zero flags clear them.
+                if (value.MessageFlags.StandardFlags != (uint)EnumImapUndefinedStatus.UndefinedStatus)
                 {
                     mFlags = value.MessageFlags.StandardFlags;
                 }

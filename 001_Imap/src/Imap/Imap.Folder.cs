@@ -130,8 +130,9 @@ namespace Imap
             ImapSequenceSet aImapSelectedForDeletionSet = this.SelectedForDeletion;
 
             // The message number goes through GetMessageDataAtIndex, which returns null out of
-            // range or for an empty slot, and reading Uid from that null throws.
-            if (null != aImapSelectedForDeletionSet && aImapSelectedForDeletionSet.ContainsNumber(this.GetMessageDataAtIndex(inMessageNumber).Uid))
+            // range or for an empty slot; such a message is not marked.
+            ImapMessageData aMessageData = this.GetMessageDataAtIndex(inMessageNumber);
+            if (null != aImapSelectedForDeletionSet && null != aMessageData && aImapSelectedForDeletionSet.ContainsNumber(aMessageData.Uid))
             {
                 return true;
             }
@@ -241,15 +242,14 @@ namespace Imap
 
         public void MessageDeleted(uint inMessageNumber)
         {
-            // Number 0 wraps the int index to -1 and makes Array.Clear throw; numbers past the
+            // Number 0 wraps the int index to -1 and makes Array.Copy throw; numbers past the
             // array length leave the array alone but still decrement Exists.
             if (inMessageNumber <= mMessages.Length)
             {
-                Array.Clear(mMessages, (int) inMessageNumber-1, 1);
-                // Compacting closes the gap the way server sequence numbers renumber after an
-                // expunge. It also closes every other empty slot, so entries after an unfetched
-                // gap land on the wrong number.
-                mMessages = RemoveZeros(ref mMessages);
+                // Moving the later entries down one closes the gap the way server sequence numbers
+                // renumber after an expunge; other empty slots stay where they are.
+                Array.Copy(mMessages, (int) inMessageNumber, mMessages, (int) inMessageNumber-1, mMessages.Length - (int) inMessageNumber);
+                Array.Resize(ref mMessages, mMessages.Length - 1);
             }
 
             // Exists is unsigned, so this wraps to uint.MaxValue if it is already 0.

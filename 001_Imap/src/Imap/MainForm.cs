@@ -383,14 +383,19 @@ namespace Imap
         }
       
         /// <summary>
-        /// Returns the form to its signed-out state. No logout is sent here; callers that want one
-        /// call Disconnect first, as buttonAnother_Click does.
+        /// Returns the form to its signed-out state. No logout is sent here, but the session and its
+        /// connection are released; callers that want one call Disconnect first, as
+        /// buttonAnother_Click does.
         /// </summary>
         private void ResetConnection()
         {
             if (mResponseHandler != null)
             {
                 mResponseHandler.ClearFolderList();
+            }
+            if (mImapSession != null)
+            {
+                mImapSession.Dispose();
             }
             mImapSession = null;
             MailboxesNumber = 0;
@@ -994,9 +999,16 @@ namespace Imap
 
         private void buttonAnother_Click(object sender, System.EventArgs e)
         {
-            if (mImapSession != null)
+            try
             {
-                mImapSession.Disconnect();
+                if (mImapSession != null)
+                {
+                    mImapSession.Disconnect();
+                }
+            }
+            catch(Beldevia.Exception ex)
+            {
+                FormatError(ex);
             }
             ResetConnection();
         }

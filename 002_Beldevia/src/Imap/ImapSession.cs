@@ -65,6 +65,18 @@ namespace Beldevia.Imap
     }
 
     /// <summary>
+    /// Closes the connection, without a LOGOUT, before the handle is released.
+    /// </summary>
+    protected override unsafe void Dispose(Boolean disposing)
+    {
+      if (disposing && mObject != null)
+      {
+        Client.Dispose();
+      }
+      base.Dispose(disposing);
+    }
+
+    /// <summary>
     /// Raises the start code, runs the command and raises the end code. Every failure leaves as a
     /// Beldevia.Exception; a NO or BAD is first told through OnServerError.
     /// </summary>
@@ -637,7 +649,8 @@ namespace Beldevia.Imap
 
     /// <summary>
     ///   <para> Fetches the messages of a sequence set and raises one ProcessFetch per message
-    ///   with what was asked.</para>
+    ///   with what was asked. Its StandardFlags are UndefinedStatus when FLAGS was not asked, since
+    ///   zero means a message without flags.</para>
     /// </summary>
     public void Fetch(ref ImapSequenceSet inSet, ref FetchMessageData inData)
     {
@@ -734,6 +747,7 @@ namespace Beldevia.Imap
       {
         BeldeviaFetchResponse data = new BeldeviaFetchResponse();
         data.messageNumber = (UInt32)inIndex + 1;
+        data.messageFlags.flags = unchecked((int)EnumImapUndefinedStatus.UndefinedStatus);
         List<FetchItem> sections = new List<FetchItem>();
         foreach (FetchItem item in inItems)
         {
