@@ -30,7 +30,7 @@ namespace Beldevia
 
 		protected unsafe void AddString(string inString, uint inOptions)
 		{
-			Module1.Get<List<string>>(mObject).Add(inString);
+			NativeMethods.Get<List<string>>(mObject).Add(inString);
 		}
 
 		/// <summary>
@@ -38,12 +38,12 @@ namespace Beldevia
 		/// </summary>
 		protected unsafe uint GetCount(uint inOptions)
 		{
-			return (uint)Module1.Get<ICollection>(mObject).Count;
+			return (uint)NativeMethods.Get<ICollection>(mObject).Count;
 		}
 
 		public unsafe void SetUserData(uint inKey, byte[] inData)
 		{
-			Module1.SetUserData(mObject, inKey, inData);
+			NativeMethods.SetUserData(mObject, inKey, inData);
 		}
 
 		/// <summary>
@@ -51,12 +51,12 @@ namespace Beldevia
 		/// </summary>
 		public unsafe void GetUserData(uint inKey, ref byte[] outData)
 		{
-			Module1.GetUserData(mObject, inKey, ref outData);
+			NativeMethods.GetUserData(mObject, inKey, ref outData);
 		}
 
 		protected virtual unsafe void Dispose(bool disposing)
 		{
-			Module1.BeldeviaObjectRelease(mObject);
+			NativeMethods.BeldeviaObjectRelease(mObject);
 			mObject = null;
 		}
 
@@ -84,7 +84,7 @@ namespace Beldevia.Mime
 			ContentFieldData field = new ContentFieldData { Value = inValue };
 			foreach (Parameter parameter in inParameters)
 				field.Parameters.Add(parameter.Name, parameter.Value);
-			return Module1.Add(field);
+			return NativeMethods.Add(field);
 		}
 	}
 
@@ -103,7 +103,7 @@ namespace Beldevia.Mime
 		/// </summary>
 		public unsafe void AddContact(string inName, string inAddress, uint inOptions)
 		{
-			List<InternetAddress> list = Module1.Get<List<InternetAddress>>(mObject);
+			List<InternetAddress> list = NativeMethods.Get<List<InternetAddress>>(mObject);
 			InternetAddressList parsed;
 			try
 			{
@@ -132,7 +132,7 @@ namespace Beldevia.Mime
 
 		internal unsafe ContentFieldData Data
 		{
-			get { return Module1.Get<ContentFieldData>(mObject); }
+			get { return NativeMethods.Get<ContentFieldData>(mObject); }
 		}
 
 		public void AddParameter(string inName, string inValue, uint inOptions)

@@ -37,7 +37,7 @@ namespace Beldevia
 		{
 			// Releases mObject despite its name; it must not run along with Dispose on the same
 			// object, or the native object is released twice.
-			Module1.BeldeviaObjectRelease( mObject );
+			NativeMethods.BeldeviaObjectRelease( mObject );
 		}
 		
 		///---------------------------------------------------------------------------
@@ -67,7 +67,7 @@ namespace Beldevia
 			{
 				// Releases only when disposing is true; mObject is cleared afterwards, so a second
 				// Dispose releases nothing.
-				Module1.BeldeviaObjectRelease( mObject );
+				NativeMethods.BeldeviaObjectRelease( mObject );
 				mObject = null;
 			}
 		}

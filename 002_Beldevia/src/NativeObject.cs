@@ -23,7 +23,7 @@ namespace Beldevia
       unsafe
       {
         // Dispose clears the pointer after its release, so the release call runs only once.
-        Module1.BeldeviaObjectRelease(mObject);
+        NativeMethods.BeldeviaObjectRelease(mObject);
       }
     }
     /// <summary>
@@ -35,7 +35,7 @@ namespace Beldevia
       {
         unsafe
         {
-          Module1.BeldeviaObjectRelease(mObject);
+          NativeMethods.BeldeviaObjectRelease(mObject);
           mObject = null;
         }
       }

@@ -1,7 +1,7 @@
 namespace Beldevia
 {
 	// The native layer's types. The opaque ones are never dereferenced: a pointer to one is a
-	// handle into Module1's table. The structs hold just the fields that the wrappers read; string
+	// handle into NativeMethods's table. The structs hold just the fields that the wrappers read; string
 	// fields point to zero-terminated text, handle fields hold a table handle.
 	public struct BeldeviaOpaqueImapSession {}
 	public struct BeldeviaOpaqueSmtpSession {}

@@ -33,7 +33,7 @@ namespace Beldevia
 		{
 			// Releases the native session; calling it as well as Dispose releases the object
 			// twice.
-			Module1.BeldeviaObjectRelease( mObject );
+			NativeMethods.BeldeviaObjectRelease( mObject );
 		}
 
 		///---------------------------------------------------------------------------
@@ -49,7 +49,7 @@ namespace Beldevia
 			{
 				// Only explicit disposal releases the session; mObject is left set afterwards, so
 				// Dispose should be called once.
-				Module1.BeldeviaObjectRelease( mObject );
+				NativeMethods.BeldeviaObjectRelease( mObject );
 			}
 		}
 

@@ -15,7 +15,7 @@ namespace Beldevia {
 	#region Disposable
 	
 		private unsafe void ReleaseObject(){
-			Beldevia.Module1.BeldeviaObjectRelease(mObject);
+			Beldevia.NativeMethods.BeldeviaObjectRelease(mObject);
 		}
 		
 		/// <summary>
@@ -23,7 +23,7 @@ namespace Beldevia {
 		/// </summary>
 		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
 			if(disposing) {
-				Beldevia.Module1.BeldeviaObjectRelease(mObject);
+				Beldevia.NativeMethods.BeldeviaObjectRelease(mObject);
 			}
 		}
 		

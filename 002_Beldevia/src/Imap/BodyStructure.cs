@@ -11,9 +11,9 @@ namespace Beldevia.Imap
     /// Takes over the handle of a fetched body structure (a MailKit BodyPart).
     /// </summary>
     internal unsafe BodyStructure(UInt32 inBodyStructure)
-      : this(Module1.Get<BodyPart>((void *)inBodyStructure))
+      : this(NativeMethods.Get<BodyPart>((void *)inBodyStructure))
     {
-      Module1.BeldeviaObjectRelease((void *)inBodyStructure);
+      NativeMethods.BeldeviaObjectRelease((void *)inBodyStructure);
     }
 
     private unsafe BodyStructure(BodyPart inPart)
@@ -64,7 +64,7 @@ namespace Beldevia.Imap
           }
           finally
           {
-            Module1.Free(buffers);
+            NativeMethods.Free(buffers);
           }
         }
       }
@@ -90,7 +90,7 @@ namespace Beldevia.Imap
 
     private static unsafe UInt32 NewHandle(object inObject)
     {
-      return (UInt32)Module1.Add(inObject);
+      return (UInt32)NativeMethods.Add(inObject);
     }
 
     private static unsafe ContentField Field(string inValue, MimeKit.ParameterList inParameters)

@@ -117,8 +117,8 @@ namespace Beldevia.Imap
 		internal void GetCData(BeldeviaFetchMessageAttribute* outAttribute)
 		{
 			ClearCData();
-			mSectionPtr = (IntPtr)Module1.Ansi(mSection);
-			mPartialPtr = (IntPtr)Module1.Ansi(mPartial);
+			mSectionPtr = (IntPtr)NativeMethods.Ansi(mSection);
+			mPartialPtr = (IntPtr)NativeMethods.Ansi(mPartial);
 			outAttribute->selector = mSelector;
 			outAttribute->section = (sbyte*)mSectionPtr;
 			outAttribute->partial = (sbyte*)mPartialPtr;
@@ -265,13 +265,13 @@ namespace Beldevia.Imap
 			outCount = mAttributes == null ? 0 : mAttributes.Length;
 			if (outCount > 0)
 			{
-				mAttr = (BeldeviaFetchMessageAttribute*)Module1.BeldeviaMalloc((uint)(outCount * sizeof(BeldeviaFetchMessageAttribute)));
+				mAttr = (BeldeviaFetchMessageAttribute*)NativeMethods.BeldeviaMalloc((uint)(outCount * sizeof(BeldeviaFetchMessageAttribute)));
 				for (int i = 0; i < outCount; i++)
 				{
 					mAttributes[i].GetCData(mAttr + i);
 				}
 			}
-			mStringPtr = (IntPtr)Module1.Ansi(mString);
+			mStringPtr = (IntPtr)NativeMethods.Ansi(mString);
 			outAttributes = mAttr;
 			outString = (sbyte*)mStringPtr;
 			return mSelector;
@@ -297,7 +297,7 @@ namespace Beldevia.Imap
 		
 		private static void FreeFetchMessageAttribute(BeldeviaFetchMessageAttribute* inAttribute)
 		{
-			Module1.BeldeviaFree(inAttribute);
+			NativeMethods.BeldeviaFree(inAttribute);
 		}
 	}
 	/// <summary>

@@ -8,7 +8,7 @@ namespace Beldevia.Imap
 	/// </summary>
 	public class ImapSequenceSet : BaseObject
 	{
-		public unsafe ImapSequenceSet() : base( Module1.Add( new SortedSet<uint>() ) )
+		public unsafe ImapSequenceSet() : base( NativeMethods.Add( new SortedSet<uint>() ) )
 		{
 		}
 
@@ -18,7 +18,7 @@ namespace Beldevia.Imap
 
 		internal unsafe SortedSet<uint> Numbers
 		{
-			get { return Module1.Get<SortedSet<uint>>( mObject ); }
+			get { return NativeMethods.Get<SortedSet<uint>>( mObject ); }
 		}
 
 		public void AddNumber( uint inNumber )

@@ -55,13 +55,13 @@ namespace Beldevia.Imap
       ImapClient client = new ImapClient();
       client.Timeout = (int)Math.Min(inTimeout * 1000L, Int32.MaxValue);
       client.CheckCertificateRevocation = false;
-      mObject = (BeldeviaOpaqueImapSession *)Module1.Add(client);
+      mObject = (BeldeviaOpaqueImapSession *)NativeMethods.Add(client);
       mOptions = inOptions;
     }
 
     private unsafe ImapClient Client
     {
-      get { return Module1.Get<ImapClient>(mObject); }
+      get { return NativeMethods.Get<ImapClient>(mObject); }
     }
 
     /// <summary>
@@ -200,7 +200,7 @@ namespace Beldevia.Imap
 
     internal static unsafe sbyte * Ansi(String inString, List<IntPtr> ioBuffers)
     {
-      sbyte * text = Module1.Ansi(inString);
+      sbyte * text = NativeMethods.Ansi(inString);
       ioBuffers.Add((IntPtr)text);
       return text;
     }
@@ -241,7 +241,7 @@ namespace Beldevia.Imap
       List<String> keywords = inKeywords == null ? new List<String>() : new List<String>(inKeywords);
       if (keywords.Count > 0)
       {
-        flags.customFlags = (int)(UInt32)Module1.Add(keywords);
+        flags.customFlags = (int)(UInt32)NativeMethods.Add(keywords);
       }
       return flags;
     }
@@ -253,7 +253,7 @@ namespace Beldevia.Imap
       {
         list.AddRange(inList);
       }
-      return (BeldeviaOpaqueContactList *)Module1.Add(list);
+      return (BeldeviaOpaqueContactList *)NativeMethods.Add(list);
     }
 
     internal static unsafe void FillEnvelope(Envelope inEnvelope, BeldeviaFetchEnvelopeData * outData, List<IntPtr> ioBuffers)
@@ -412,14 +412,14 @@ namespace Beldevia.Imap
           SortedSet<UInt32> uids = new SortedSet<UInt32>();
           uids.Add(inAppended.Id);
           data.responseText.uidPlus.uidValidity = (int)inAppended.Validity;
-          data.responseText.uidPlus.destSet = (int)(UInt32)Module1.Add(uids);
+          data.responseText.uidPlus.destSet = (int)(UInt32)NativeMethods.Add(uids);
         }
         StatusResponse response = new StatusResponse(&data);
         handler(ref inCommand, ref response);
       }
       finally
       {
-        Module1.Free(buffers);
+        NativeMethods.Free(buffers);
       }
     }
 
@@ -554,7 +554,7 @@ namespace Beldevia.Imap
       }
       finally
       {
-        Module1.Free(buffers);
+        NativeMethods.Free(buffers);
       }
     }
 
@@ -761,7 +761,7 @@ namespace Beldevia.Imap
             byte[] bytes = Download(inFolder, inIndex, sRfc822Sections[item.Selector - 3], null);
             BeldeviaRFC822Data * target = attribute == EnumImapFetchAttribute.RFC822 ? &data.rfc822 :
               attribute == EnumImapFetchAttribute.RFC822Header ? &data.rfc822Header : &data.rfc822Text;
-            target->data = (byte *)Module1.Copy(bytes, buffers);
+            target->data = (byte *)NativeMethods.Copy(bytes, buffers);
             target->length = bytes.Length;
           }
           else if (inSummary == null)
@@ -788,11 +788,11 @@ namespace Beldevia.Imap
           }
           else if (attribute == EnumImapFetchAttribute.Body && inSummary.Body != null && data.body == null)
           {
-            data.body = Module1.Add(inSummary.Body);
+            data.body = NativeMethods.Add(inSummary.Body);
           }
           else if (attribute == EnumImapFetchAttribute.BodyStructure && inSummary.Body != null && data.bodyStructure == null)
           {
-            data.bodyStructure = Module1.Add(inSummary.Body);
+            data.bodyStructure = NativeMethods.Add(inSummary.Body);
           }
           else if (attribute == EnumImapFetchAttribute.Uid)
           {
@@ -802,7 +802,7 @@ namespace Beldevia.Imap
         if (sections.Count > 0)
         {
           data.sectionCount = sections.Count;
-          data.sections = (BeldeviaBodySectionData *)Module1.BeldeviaMalloc((UInt32)(sections.Count * sizeof(BeldeviaBodySectionData)));
+          data.sections = (BeldeviaBodySectionData *)NativeMethods.BeldeviaMalloc((UInt32)(sections.Count * sizeof(BeldeviaBodySectionData)));
           buffers.Add((IntPtr)data.sections);
           for (int i = 0; i < sections.Count; i++)
           {
@@ -810,7 +810,7 @@ namespace Beldevia.Imap
             data.sections[i].section = Ansi(sections[i].Section ?? "", buffers);
             data.sections[i].dataOrigin = String.IsNullOrEmpty(sections[i].Partial) ?
               (UInt32)EnumImapUndefinedOriginValue.UndefinedOriginValue : UInt32.Parse(sections[i].Partial.Split('.')[0]);
-            data.sections[i].data = (byte *)Module1.Copy(bytes, buffers);
+            data.sections[i].data = (byte *)NativeMethods.Copy(bytes, buffers);
             data.sections[i].dataLength = bytes.Length;
           }
         }
@@ -818,7 +818,7 @@ namespace Beldevia.Imap
       }
       finally
       {
-        Module1.Free(buffers);
+        NativeMethods.Free(buffers);
       }
     }
 

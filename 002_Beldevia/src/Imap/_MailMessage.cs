@@ -1326,7 +1326,7 @@ namespace Beldevia.Imap
     internal     unsafe UInt32 GetCData(ref Flags outFlags, ref UInt32 outOptions, ref IntPtr outString)
     {
       ClearCData();
-      mData = (IntPtr)Module1.Ansi(mString);
+      mData = (IntPtr)NativeMethods.Ansi(mString);
       outFlags = mFlags;
       outOptions = mOptions;
       outString = mData;
@@ -1604,7 +1604,7 @@ namespace Beldevia.Imap
         Marshal.FreeHGlobal(mSearchingString2);
       }
       mSearchingString2 = IntPtr.Zero;
-      Module1.BeldeviaFree(mCSearchingKeys);
+      NativeMethods.BeldeviaFree(mCSearchingKeys);
       mCSearchingKeys = null;
     }
 
@@ -1770,7 +1770,7 @@ namespace Beldevia.Imap
         Marshal.FreeHGlobal(mSearchingCriteria);
       }
       mSearchingCriteria = IntPtr.Zero;
-      Module1.BeldeviaFree(mSearchingKeys);
+      NativeMethods.BeldeviaFree(mSearchingKeys);
       mSearchingKeys = null;
     }
     /// <summary>

@@ -11,7 +11,7 @@ namespace Beldevia.Mime
         {
         }
         unsafe public ContactList()
-            : base((BeldeviaOpaqueContactList*)Module1.Add(new System.Collections.Generic.List<MimeKit.InternetAddress>()))
+            : base((BeldeviaOpaqueContactList*)NativeMethods.Add(new System.Collections.Generic.List<MimeKit.InternetAddress>()))
         {
         }
         public void AddContact(String inName, String inAddress)
@@ -24,7 +24,7 @@ namespace Beldevia.Mime
             {
                 // A null return is reported as OUT_OF_MEMORY. This includes the case of an index
                 // out of range, if the native side returns null for it.
-                char* hh = Module1.BeldeviaContactListGetContactName((BeldeviaOpaqueContactList*)mObject, inIndex, 0);
+                char* hh = NativeMethods.BeldeviaContactListGetContactName((BeldeviaOpaqueContactList*)mObject, inIndex, 0);
                 if (hh == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
                 // Copies the zero-terminated native string into a managed string before returning.
@@ -35,7 +35,7 @@ namespace Beldevia.Mime
         {
             unsafe
             {
-                char* hh = Module1.BeldeviaContactListGetContactName((BeldeviaOpaqueContactList*)mObject, inIndex, inOptions);
+                char* hh = NativeMethods.BeldeviaContactListGetContactName((BeldeviaOpaqueContactList*)mObject, inIndex, inOptions);
                 if (hh == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
                 return new string(hh);
@@ -50,7 +50,7 @@ namespace Beldevia.Mime
         {
             unsafe
             {
-                char* hh = Module1.BeldeviaContactListGetContactAddress((BeldeviaOpaqueContactList*)mObject, inIndex, 0);
+                char* hh = NativeMethods.BeldeviaContactListGetContactAddress((BeldeviaOpaqueContactList*)mObject, inIndex, 0);
                 if (hh == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
                 return new string(hh);
@@ -60,7 +60,7 @@ namespace Beldevia.Mime
         {
             unsafe
             {
-                char* hh = Module1.BeldeviaContactListGetContactAddress((BeldeviaOpaqueContactList*)mObject, inIndex, inOptions);
+                char* hh = NativeMethods.BeldeviaContactListGetContactAddress((BeldeviaOpaqueContactList*)mObject, inIndex, inOptions);
                 if (hh == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
                 return new string(hh);

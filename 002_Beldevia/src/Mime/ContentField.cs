@@ -16,7 +16,7 @@ namespace Beldevia.Mime
         /// A field with the given value, such as "multipart/mixed" or "attachment", or null.
         /// </summary>
         unsafe public ContentField(String inValue, uint inOptions)
-            : base((BeldeviaOpaqueContentField*)Module1.Add(new ContentFieldData { Value = inValue }))
+            : base((BeldeviaOpaqueContentField*)NativeMethods.Add(new ContentFieldData { Value = inValue }))
         {
         }
         public ContentField(String inValue) : this(inValue, 0)
@@ -36,7 +36,7 @@ namespace Beldevia.Mime
             {
                 // Any null from native code is reported as OUT_OF_MEMORY, whatever the real cause
                 // was.
-                char* hh = Module1.BeldeviaContentFieldGetValue((BeldeviaOpaqueContentField*)mObject, 0);
+                char* hh = NativeMethods.BeldeviaContentFieldGetValue((BeldeviaOpaqueContentField*)mObject, 0);
                 if (hh == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
                 // Makes a managed copy of the zero-terminated result.
@@ -47,7 +47,7 @@ namespace Beldevia.Mime
         {
             unsafe
             {
-                char* hh = Module1.BeldeviaContentFieldGetValue((BeldeviaOpaqueContentField*)mObject, inOptions);
+                char* hh = NativeMethods.BeldeviaContentFieldGetValue((BeldeviaOpaqueContentField*)mObject, inOptions);
                 if (hh == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
                 return new string(hh);
@@ -63,7 +63,7 @@ namespace Beldevia.Mime
             {
                 // Parameter names and values share an index. The same inIndex refers to the same
                 // parameter in both calls.
-                char* hh = Module1.BeldeviaContentFieldGetParameterName(
+                char* hh = NativeMethods.BeldeviaContentFieldGetParameterName(
                     (BeldeviaOpaqueContentField*)mObject, inIndex, 0);
                 if (hh == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
@@ -74,7 +74,7 @@ namespace Beldevia.Mime
         {
             unsafe
             {
-                char* hh = Module1.BeldeviaContentFieldGetParameterName(
+                char* hh = NativeMethods.BeldeviaContentFieldGetParameterName(
                     (BeldeviaOpaqueContentField*)mObject, inIndex, inOptions);
                 if (hh == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
@@ -85,7 +85,7 @@ namespace Beldevia.Mime
         {
             unsafe
             {
-                char* hh = Module1.BeldeviaContentFieldGetParameterValue((BeldeviaOpaqueContentField*)mObject, inIndex, 0);
+                char* hh = NativeMethods.BeldeviaContentFieldGetParameterValue((BeldeviaOpaqueContentField*)mObject, inIndex, 0);
                 if (hh == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
                 return new string(hh);
@@ -95,7 +95,7 @@ namespace Beldevia.Mime
         {
             unsafe
             {
-                char* hh = Module1.BeldeviaContentFieldGetParameterValue((BeldeviaOpaqueContentField*)mObject, inIndex, inOptions);
+                char* hh = NativeMethods.BeldeviaContentFieldGetParameterValue((BeldeviaOpaqueContentField*)mObject, inIndex, inOptions);
                 if (hh == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
                 return new string(hh);

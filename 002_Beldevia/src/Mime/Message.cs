@@ -25,7 +25,7 @@ namespace Beldevia.Mime
 		/// <summary>
 		/// Parses a message, or a header block alone.
 		/// </summary>
-		public unsafe Message( byte[] inData, uint inOptions ) : base( Module1.Add( Parse( inData ) ) )
+		public unsafe Message( byte[] inData, uint inOptions ) : base( NativeMethods.Add( Parse( inData ) ) )
 		{
 		}
 
@@ -33,14 +33,14 @@ namespace Beldevia.Mime
 		/// A new message whose body is inPart.
 		/// </summary>
 		public unsafe Message( MessagePart inPart, uint inOptions )
-			: base( Module1.Add( new MimeMessage { Body = inPart.Entity } ) )
+			: base( NativeMethods.Add( new MimeMessage { Body = inPart.Entity } ) )
 		{
 		}
 
 		/// <summary>
 		/// Shares the message of inMessage.
 		/// </summary>
-		public unsafe Message( Message inMessage ) : base( Module1.AddReference( inMessage.mObject ) )
+		public unsafe Message( Message inMessage ) : base( NativeMethods.AddReference( inMessage.mObject ) )
 		{
 		}
 
@@ -58,7 +58,7 @@ namespace Beldevia.Mime
 
 		internal unsafe MimeMessage Mime
 		{
-			get { return Module1.Get<MimeMessage>( mObject ); }
+			get { return NativeMethods.Get<MimeMessage>( mObject ); }
 		}
 
 		private static string FieldName( string inName, uint inField )
@@ -106,7 +106,7 @@ namespace Beldevia.Mime
 		/// </summary>
 		public unsafe void SetContactList( ContactList inList, uint inField )
 		{
-			List<InternetAddress> theContacts = Module1.Get<List<InternetAddress>>( inList.Handle );
+			List<InternetAddress> theContacts = NativeMethods.Get<List<InternetAddress>>( inList.Handle );
 			if ( inField == (uint)EnumMessageFieldType.Sender )
 			{
 				Mime.Sender = theContacts.Count > 0 ? theContacts[0] as MailboxAddress : null;
@@ -130,7 +130,7 @@ namespace Beldevia.Mime
 			}
 			else
 				theContacts.AddRange( AddressList( inField ) );
-			return new ContactList( (BeldeviaOpaqueContactList*)Module1.Add( theContacts ) );
+			return new ContactList( (BeldeviaOpaqueContactList*)NativeMethods.Add( theContacts ) );
 		}
 
 		/// <summary>
@@ -162,7 +162,7 @@ namespace Beldevia.Mime
 		{
 			if ( Mime.Body == null )
 				throw new Exception( (int)ResultCodes.NoSuchField );
-			return new MessagePart( (BeldeviaOpaqueMessagePart*)Module1.Add( Mime.Body ) );
+			return new MessagePart( (BeldeviaOpaqueMessagePart*)NativeMethods.Add( Mime.Body ) );
 		}
 	}
 }

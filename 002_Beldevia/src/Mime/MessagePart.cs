@@ -32,7 +32,7 @@ namespace Beldevia.Mime
 		/// <summary>
 		/// Shares the part of inPart.
 		/// </summary>
-		public unsafe MessagePart( MessagePart inPart ) : base( Module1.AddReference( inPart.mObject ) )
+		public unsafe MessagePart( MessagePart inPart ) : base( NativeMethods.AddReference( inPart.mObject ) )
 		{
 		}
 
@@ -42,7 +42,7 @@ namespace Beldevia.Mime
 		public unsafe MessagePart( PartData inData, uint inOptions ) : base( null )
 		{
 			BeldeviaPartData theData = new BeldeviaPartData();
-			mObject = Module1.Add( CreateEntity( inData.op_Implicit( &theData ) ) );
+			mObject = NativeMethods.Add( CreateEntity( inData.op_Implicit( &theData ) ) );
 		}
 
 		internal unsafe BeldeviaOpaqueMessagePart* GetObject()
@@ -52,7 +52,7 @@ namespace Beldevia.Mime
 
 		internal unsafe MimeEntity Entity
 		{
-			get { return Module1.Get<MimeEntity>( mObject ); }
+			get { return NativeMethods.Get<MimeEntity>( mObject ); }
 		}
 
 		private static unsafe byte[] Bytes( BeldeviaPartData* inData )
@@ -103,7 +103,7 @@ namespace Beldevia.Mime
 				case PartDataType.CompositePart:
 					Multipart theMultipart = new Multipart();
 					for ( int i = 0; i < inData->numParts; i++ )
-						theMultipart.Add( Module1.Get<MimeEntity>( inData->parts[i] ) );
+						theMultipart.Add( NativeMethods.Get<MimeEntity>( inData->parts[i] ) );
 					theEntity = theMultipart;
 					break;
 				default:
@@ -112,7 +112,7 @@ namespace Beldevia.Mime
 
 			if ( inData->mContentTypeEncoded != null )
 			{
-				ContentFieldData theType = Module1.Get<ContentFieldData>( inData->mContentTypeEncoded );
+				ContentFieldData theType = NativeMethods.Get<ContentFieldData>( inData->mContentTypeEncoded );
 				if ( theType.Value != null )
 				{
 					string[] theNames = theType.Value.Split( '/' );
@@ -125,7 +125,7 @@ namespace Beldevia.Mime
 			}
 			if ( inData->mContentDispositionEncoded != null )
 			{
-				ContentFieldData theDisposition = Module1.Get<ContentFieldData>( inData->mContentDispositionEncoded );
+				ContentFieldData theDisposition = NativeMethods.Get<ContentFieldData>( inData->mContentDispositionEncoded );
 				theEntity.ContentDisposition = new ContentDisposition( theDisposition.Value ?? ContentDisposition.Attachment );
 				foreach ( Parameter theParameter in theDisposition.Parameters )
 					theEntity.ContentDisposition.Parameters[theParameter.Name] = theParameter.Value;
@@ -175,7 +175,7 @@ namespace Beldevia.Mime
 			try
 			{
 				theData.mEncoding = EncodingOf( theEntity as MimePart );
-				theData.mContentIDEncoded = Module1.Ansi( theEntity.ContentId );
+				theData.mContentIDEncoded = NativeMethods.Ansi( theEntity.ContentId );
 				theBuffers.Add( (IntPtr)theData.mContentIDEncoded );
 				theData.mContentTypeEncoded = (BeldeviaOpaqueContentField*)ContentFieldData.Add( theEntity.ContentType.MimeType, theEntity.ContentType.Parameters );
 				if ( theEntity.ContentDisposition != null )
@@ -187,10 +187,10 @@ namespace Beldevia.Mime
 				{
 					theData.mDataType = (int)PartDataType.CompositePart;
 					theData.numParts = theMultipart.Count;
-					theData.parts = (BeldeviaOpaqueMessagePart**)Module1.BeldeviaMalloc( (uint)( theMultipart.Count * sizeof( void* ) ) );
+					theData.parts = (BeldeviaOpaqueMessagePart**)NativeMethods.BeldeviaMalloc( (uint)( theMultipart.Count * sizeof( void* ) ) );
 					theBuffers.Add( (IntPtr)theData.parts );
 					for ( int i = 0; i < theMultipart.Count; i++ )
-						theData.parts[i] = (BeldeviaOpaqueMessagePart*)Module1.Add( theMultipart[i] );
+						theData.parts[i] = (BeldeviaOpaqueMessagePart*)NativeMethods.Add( theMultipart[i] );
 					outData = new CompositePartData( &theData );
 				}
 				else if ( theText != null && theText.IsPlain )
@@ -215,7 +215,7 @@ namespace Beldevia.Mime
 						theData.mDataType = (int)PartDataType.BasePart;
 						theBytes = Decoded( theEntity );
 					}
-					theData.bytes = (char*)Module1.Copy( theBytes, theBuffers );
+					theData.bytes = (char*)NativeMethods.Copy( theBytes, theBuffers );
 					theData.length = theBytes.Length;
 					if ( theData.mDataType == (int)PartDataType.HtmlText )
 						outData = new HtmlTextPartData( &theData );
@@ -225,7 +225,7 @@ namespace Beldevia.Mime
 			}
 			finally
 			{
-				Module1.Free( theBuffers );
+				NativeMethods.Free( theBuffers );
 			}
 		}
 

@@ -47,7 +47,7 @@ namespace Beldevia.Mime
         {
             // Releases only the buffer made by the last op_Implicit call. The native memory read
             // in the constructor is not owned by this object.
-            Module1.BeldeviaDeallocateBeldeviaPartData((void *)mTextPtr);
+            NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mTextPtr);
         }
 
         public byte [] Text
@@ -71,8 +71,8 @@ namespace Beldevia.Mime
             s->mDataType = (int)PartDataType.Binary;
             // Frees the buffer from any earlier call before a new one is allocated, so calling
             // this more than once does not leak.
-            Module1.BeldeviaDeallocateBeldeviaPartData((void *)mTextPtr);
-            void* buff = Module1.BeldeviaMalloc((uint)mText.Length);
+            NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mTextPtr);
+            void* buff = NativeMethods.BeldeviaMalloc((uint)mText.Length);
             mTextPtr = (sbyte*)buff;
             IntPtr start = new IntPtr(buff);
             // Copies exactly mText.Length bytes with no terminator. Native code must rely on
@@ -141,7 +141,7 @@ namespace Beldevia.Mime
 
         unsafe private void  ReleaseResources()
         {
-            Module1.BeldeviaDeallocateBeldeviaPartData((void *)mHtmlPtr);
+            NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mHtmlPtr);
         }
         public byte[] Html
         {
@@ -155,8 +155,8 @@ namespace Beldevia.Mime
 
             // Frees the buffer from the last call first, so repeated conversions each keep only
             // one live buffer.
-            Module1.BeldeviaDeallocateBeldeviaPartData((void *)mHtmlPtr);
-            void* buff = Module1.BeldeviaMalloc((uint)mHtml.Length);
+            NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mHtmlPtr);
+            void* buff = NativeMethods.BeldeviaMalloc((uint)mHtml.Length);
             mHtmlPtr = (sbyte*)buff;
             IntPtr start = new IntPtr(buff);
             System.Runtime.InteropServices.Marshal.Copy(mHtml, 0, start, mHtml.Length);
@@ -312,8 +312,8 @@ namespace Beldevia.Mime
         {
             base.op_Implicit(s);
             s->mDataType = (int)PartDataType.BasePart;
-            Module1.BeldeviaDeallocateBeldeviaPartData((void *)mDataPtr);
-            mDataPtr = (sbyte*)Module1.BeldeviaMalloc((uint)mData.Length);
+            NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mDataPtr);
+            mDataPtr = (sbyte*)NativeMethods.BeldeviaMalloc((uint)mData.Length);
             System.Runtime.InteropServices.Marshal.Copy(mData, 0, new IntPtr(mDataPtr), mData.Length);
             s->bytes = (char*)mDataPtr;
             s->length = mData.Length;
@@ -327,7 +327,7 @@ namespace Beldevia.Mime
         {
             if (disposing)
             {
-                Module1.BeldeviaDeallocateBeldeviaPartData((void *)mDataPtr);
+                NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mDataPtr);
                 mDataPtr = null;
             }
             base.Dispose(disposing);
@@ -438,7 +438,7 @@ namespace Beldevia.Mime
 
         unsafe private void  ReleaseResources()
         {
-                Module1.BeldeviaDeallocateBeldeviaPartData((void *)mSubParts);
+                NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mSubParts);
         }
 
         public MessagePart[] SubParts
@@ -455,7 +455,7 @@ namespace Beldevia.Mime
             // When SubParts is null, numParts and parts stay as the base left them.
             if (mMsgs != null)
             {
-                Module1.BeldeviaDeallocateBeldeviaPartData((void *)mSubParts);
+                NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mSubParts);
                 s->numParts = mMsgs.Length;
 
                 uint size;
@@ -467,7 +467,7 @@ namespace Beldevia.Mime
                 else
                     size = thesize * (uint)sizeof(void*);
 
-                mSubParts = (BeldeviaOpaqueMessagePart**)Module1.BeldeviaMalloc(size);
+                mSubParts = (BeldeviaOpaqueMessagePart**)NativeMethods.BeldeviaMalloc(size);
                 for (int i = 0; i < mMsgs.Length; i++)
                 {
                     // Only the pointers are stored. The child MessagePart objects must stay alive

@@ -64,7 +64,7 @@ namespace Beldevia.Mime
 		{
 			ReleaseContentID();
 			if (mContentID != null)
-				mContentIDPtr = (IntPtr)Module1.Ansi(mContentID);
+				mContentIDPtr = (IntPtr)NativeMethods.Ansi(mContentID);
 			s->mContentIDEncoded = (sbyte*)mContentIDPtr;
 			s->mContentTypeEncoded = mContentType == null ? null : (BeldeviaOpaqueContentField*)mContentType.Handle;
 			s->mContentDispositionEncoded = mContentDisposition == null ? null : (BeldeviaOpaqueContentField*)mContentDisposition.Handle;

@@ -22,7 +22,7 @@ namespace Beldevia.Mime
 		/// A new list holding the strings of inStringList.
 		/// </summary>
 		public unsafe StringList( StringList inStringList )
-			: base ( Module1.Add( new System.Collections.Generic.List<string>( Module1.Get<System.Collections.Generic.List<string>>( inStringList.mObject ) ) ) ) {
+			: base ( NativeMethods.Add( new System.Collections.Generic.List<string>( NativeMethods.Get<System.Collections.Generic.List<string>>( inStringList.mObject ) ) ) ) {
 		}
 
 		private void DefaultCtor()
@@ -70,7 +70,7 @@ namespace Beldevia.Mime
 
 			// A null pointer from the native call is reported as an exception with code -30 rather
 			// than returned as an empty string; callers never see null.
-			theString 	= Module1.BeldeviaStringListGetString( mObject, inIndex, 0 );
+			theString 	= NativeMethods.BeldeviaStringListGetString( mObject, inIndex, 0 );
 			
 			if ( theString == null )
 				throw new Exception( -30 );
@@ -96,7 +96,7 @@ namespace Beldevia.Mime
 
 			// Same as the one-argument overload except that inOptions is passed through instead of
 			// 0.
-			theString 	= Module1.BeldeviaStringListGetString( mObject, inIndex, inOptions );
+			theString 	= NativeMethods.BeldeviaStringListGetString( mObject, inIndex, inOptions );
 			
 			if ( theString == null )
 				throw new Exception( -30 );
@@ -121,7 +121,7 @@ namespace Beldevia.Mime
 		
 					// Uses 0 for options, so indexing matches GetString(inIndex) and throws the
 					// same way when the native call gives null.
-					theString 	= Module1.BeldeviaStringListGetString( mObject, inIndex, 0 );
+					theString 	= NativeMethods.BeldeviaStringListGetString( mObject, inIndex, 0 );
 					
 					if ( theString == null )
 						throw new Exception( -30 );

@@ -11,7 +11,7 @@ namespace Beldevia
 	/// and keeps its user data. A function that returns char* returns text that stays valid until
 	/// the next such call.
 	/// </summary>
-	internal static unsafe class Module1
+	internal static unsafe class NativeMethods
 	{
 		private sealed class Entry
 		{
