@@ -5,10 +5,10 @@ namespace Beldevia {
 	/// <summary>
 	/// Holds a native SMTP session pointer; mObject stays null until a derived class sets it.
 	/// </summary>
-	public class bl:IDisposable {
+	public class SmtpSession : IDisposable {
 		protected unsafe BeldeviaOpaqueSmtpSession* mObject;
 		
-		protected unsafe bl() {
+		protected unsafe SmtpSession() {
 			mObject=null;
 		}
 		
