@@ -27,15 +27,15 @@ namespace Beldevia
 		}
 
 		///---------------------------------------------------------------------------
-		/// Function:	DefaultCtor
+		/// Function:	ReleaseObject
 		///
 		/// Description:
 		///		Releases the wrapped native object.
 		///
 		///---------------------------------------------------------------------------
-		private unsafe void DefaultCtor()
+		private unsafe void ReleaseObject()
 		{
-			// Releases mObject despite its name; it must not run along with Dispose on the same
+			// Releases mObject; it must not run along with Dispose on the same
 			// object, or the native object is released twice.
 			NativeMethods.BeldeviaObjectRelease( mObject );
 		}

@@ -23,13 +23,13 @@ namespace Beldevia
 		}
 		
 		///---------------------------------------------------------------------------
-		/// Function:	DefaultCtor
+		/// Function:	ReleaseObject
 		///
 		/// Description:
 		///		Releases the wrapped native object.
 		///
 		///---------------------------------------------------------------------------
-		private unsafe void DefaultCtor()
+		private unsafe void ReleaseObject()
 		{
 			// Releases the native session; calling it as well as Dispose releases the object
 			// twice.
