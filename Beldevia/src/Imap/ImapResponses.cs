@@ -1443,9 +1443,8 @@ namespace Beldevia.Imap
       // Only the reference is kept, so the sequence set must stay undisposed until this key has
       // been used.
       mMessageSequence = inSequenceSet;
-      BeldeviaEnumImapSearchOptions go = inUid ? BeldeviaEnumImapSearchOptions.skUID:
-                                            BeldeviaEnumImapSearchOptions.skSequence;
-      mSelector = (UInt32)go;
+      mSelector = (UInt32)(inUid ? BeldeviaEnumImapSearchOptions.skUID:
+                           BeldeviaEnumImapSearchOptions.skSequence);
     }
 
     /// <summary>
@@ -1528,9 +1527,8 @@ namespace Beldevia.Imap
       mMessageSequence = null;
       mSearchingKeys = null;
       mNumber = inSize;
-      BeldeviaEnumImapSearchOptions go = inLarger ? BeldeviaEnumImapSearchOptions.skLarger:
-                                               BeldeviaEnumImapSearchOptions.skSmaller;
-      mSelector = (UInt32)go;
+      mSelector = (UInt32)(inLarger ? BeldeviaEnumImapSearchOptions.skLarger:
+                           BeldeviaEnumImapSearchOptions.skSmaller);
     }
     /// <summary>
     ///   <para> Set not condition for another condition.</para>

@@ -24,21 +24,21 @@ namespace Beldevia.Mime
             {
                 // A null return is reported as OUT_OF_MEMORY. This includes the case of an index
                 // out of range, if the native side returns null for it.
-                char* hh = NativeMethods.BeldeviaContactListGetContactName((BeldeviaOpaqueContactList*)mObject, inIndex, 0);
-                if (hh == null)
+                char* text = NativeMethods.BeldeviaContactListGetContactName((BeldeviaOpaqueContactList*)mObject, inIndex, 0);
+                if (text == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
                 // Copies the zero-terminated native string into a managed string before returning.
-                return new string(hh);
+                return new string(text);
             }
         }
         public string GetName(uint inIndex, uint inOptions)
         {
             unsafe
             {
-                char* hh = NativeMethods.BeldeviaContactListGetContactName((BeldeviaOpaqueContactList*)mObject, inIndex, inOptions);
-                if (hh == null)
+                char* text = NativeMethods.BeldeviaContactListGetContactName((BeldeviaOpaqueContactList*)mObject, inIndex, inOptions);
+                if (text == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
-                return new string(hh);
+                return new string(text);
             }
         }
 
@@ -50,20 +50,20 @@ namespace Beldevia.Mime
         {
             unsafe
             {
-                char* hh = NativeMethods.BeldeviaContactListGetContactAddress((BeldeviaOpaqueContactList*)mObject, inIndex, 0);
-                if (hh == null)
+                char* text = NativeMethods.BeldeviaContactListGetContactAddress((BeldeviaOpaqueContactList*)mObject, inIndex, 0);
+                if (text == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
-                return new string(hh);
+                return new string(text);
             }
         }
         public string GetAddress(uint inIndex, uint inOptions)
         {
             unsafe
             {
-                char* hh = NativeMethods.BeldeviaContactListGetContactAddress((BeldeviaOpaqueContactList*)mObject, inIndex, inOptions);
-                if (hh == null)
+                char* text = NativeMethods.BeldeviaContactListGetContactAddress((BeldeviaOpaqueContactList*)mObject, inIndex, inOptions);
+                if (text == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
-                return new string(hh);
+                return new string(text);
             }
         }
 

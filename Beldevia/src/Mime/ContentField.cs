@@ -36,21 +36,21 @@ namespace Beldevia.Mime
             {
                 // Any null from native code is reported as OUT_OF_MEMORY, whatever the real cause
                 // was.
-                char* hh = NativeMethods.BeldeviaContentFieldGetValue((BeldeviaOpaqueContentField*)mObject, 0);
-                if (hh == null)
+                char* text = NativeMethods.BeldeviaContentFieldGetValue((BeldeviaOpaqueContentField*)mObject, 0);
+                if (text == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
                 // Makes a managed copy of the zero-terminated result.
-                return new string(hh);
+                return new string(text);
             }
         }
         public string GetValue(uint inOptions)
         {
             unsafe
             {
-                char* hh = NativeMethods.BeldeviaContentFieldGetValue((BeldeviaOpaqueContentField*)mObject, inOptions);
-                if (hh == null)
+                char* text = NativeMethods.BeldeviaContentFieldGetValue((BeldeviaOpaqueContentField*)mObject, inOptions);
+                if (text == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
-                return new string(hh);
+                return new string(text);
             }
         }
         public uint GetParameterCount()
@@ -63,42 +63,42 @@ namespace Beldevia.Mime
             {
                 // Parameter names and values share an index. The same inIndex refers to the same
                 // parameter in both calls.
-                char* hh = NativeMethods.BeldeviaContentFieldGetParameterName(
+                char* text = NativeMethods.BeldeviaContentFieldGetParameterName(
                     (BeldeviaOpaqueContentField*)mObject, inIndex, 0);
-                if (hh == null)
+                if (text == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
-                return new string(hh);
+                return new string(text);
             }
         }
         public string GetParameterName(uint inIndex, uint inOptions)
         {
             unsafe
             {
-                char* hh = NativeMethods.BeldeviaContentFieldGetParameterName(
+                char* text = NativeMethods.BeldeviaContentFieldGetParameterName(
                     (BeldeviaOpaqueContentField*)mObject, inIndex, inOptions);
-                if (hh == null)
+                if (text == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
-                return new string(hh);
+                return new string(text);
             }
         }
         public string GetParameterValue(uint inIndex)
         {
             unsafe
             {
-                char* hh = NativeMethods.BeldeviaContentFieldGetParameterValue((BeldeviaOpaqueContentField*)mObject, inIndex, 0);
-                if (hh == null)
+                char* text = NativeMethods.BeldeviaContentFieldGetParameterValue((BeldeviaOpaqueContentField*)mObject, inIndex, 0);
+                if (text == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
-                return new string(hh);
+                return new string(text);
             }
         }
         public string GetParameterValue(uint inIndex, uint inOptions)
         {
             unsafe
             {
-                char* hh = NativeMethods.BeldeviaContentFieldGetParameterValue((BeldeviaOpaqueContentField*)mObject, inIndex, inOptions);
-                if (hh == null)
+                char* text = NativeMethods.BeldeviaContentFieldGetParameterValue((BeldeviaOpaqueContentField*)mObject, inIndex, inOptions);
+                if (text == null)
                     throw new Exception((int)ERRORCODE.OUT_OF_MEMORY);
-                return new string(hh);
+                return new string(text);
             }
         }
         /// <summary>

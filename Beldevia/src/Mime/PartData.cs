@@ -54,7 +54,7 @@ namespace Beldevia.Mime
 			mEncoding = 4;
 		}
 
-		internal abstract void ProcessWithEnumerator(MessagePart p, MessagePartEnumerator anEmum);
+		internal abstract void ProcessWithEnumerator(MessagePart part, MessagePartEnumerator inEnumerator);
 
 		/// <summary>
 		/// Fills the fields that every part has: the content ID, kept in mContentIDPtr until the

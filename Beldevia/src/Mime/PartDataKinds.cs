@@ -459,13 +459,13 @@ namespace Beldevia.Mime
                 s->numParts = mMsgs.Length;
 
                 uint size;
-                uint thesize = (uint)mMsgs.Length;
+                uint count = (uint)mMsgs.Length;
                 // Each slot is counted at the size of a pointer. Beyond uint.MaxValue / that size
                 // entries, the size is clamped to uint.MaxValue so the multiplication cannot wrap.
-                if (thesize > uint.MaxValue / (uint)sizeof(void*))
+                if (count > uint.MaxValue / (uint)sizeof(void*))
                     size = uint.MaxValue;
                 else
-                    size = thesize * (uint)sizeof(void*);
+                    size = count * (uint)sizeof(void*);
 
                 mSubParts = (BeldeviaOpaqueMessagePart**)NativeMethods.BeldeviaMalloc(size);
                 for (int i = 0; i < mMsgs.Length; i++)
@@ -486,8 +486,8 @@ namespace Beldevia.Mime
             // inside the Start and End callbacks in array order.
             foreach (MessagePart thePart in mMsgs)
             {
-                MessagePart partie = new MessagePart(thePart);
-                inEnumerator.ProcessMessagePartInternal(partie);
+                MessagePart subPart = new MessagePart(thePart);
+                inEnumerator.ProcessMessagePartInternal(subPart);
             }
             inEnumerator.OnCompositePartEndInternal(part, this);
         }
