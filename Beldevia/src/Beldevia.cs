@@ -163,7 +163,7 @@ namespace Beldevia
 		/// <summary>
 		/// CommandFailedException new instance constructor.
 		/// </summary>
-		internal CommandFailedException() : base(-7)
+		internal CommandFailedException() : base((int)ResultCodes.CommandFailed)
 		{
 		}
 		/// <summary>
@@ -206,7 +206,7 @@ namespace Beldevia
 		/// <summary>
 		/// CallNotInContextException new instance constructor.
 		/// </summary>
-		internal CallNotInContextException() : base(-50)
+		internal CallNotInContextException() : base((int)ResultCodes.CallNotInContext)
 		{
 		}
 		/// <summary>
@@ -245,7 +245,7 @@ namespace Beldevia
 		/// <summary>
 		/// CommandCancelledException new instance constructor.
 		/// </summary>
-		internal CommandCancelledException() : base(-5)
+		internal CommandCancelledException() : base((int)ResultCodes.InterruptedByUser)
 		{
 		}
 		/// <summary>

@@ -132,37 +132,37 @@ namespace Beldevia.Imap
       // or its payload is dropped.
       switch (mCode)
       {
-        case 1:
+        case (UInt32)EnumImapStatusResponseCodes.XUserDefinedCode:
         {
           mText = new String((sbyte *)inResponseText->text);
           break;
         }
-        case 3:
-        case 4:
+        case (UInt32)EnumImapStatusResponseCodes.BadCharsetCode:
+        case (UInt32)EnumImapStatusResponseCodes.CapabilityCode:
         {
-          // Codes 3 and 4 share the same list payload. The pointer is passed on without a null
-          // check, so the engine must supply a list for these codes.
+          // The bad charset and capability codes share the same list payload. The pointer is
+          // passed on without a null check, so the engine must supply a list for these codes.
           mList = new StringList((IntPtr)inResponseText->list);
           break;
         }
-        case 6:
+        case (UInt32)EnumImapStatusResponseCodes.PermanentFlagsCode:
         {
           // The flags and uidPlus members sit inline in the native struct, so their address is
           // taken here instead of reading a pointer field.
           mPermanentFlags = new Flags((BeldeviaFlags *)&inResponseText->flags);
           break;
         }
-        case 10:
-        case 11:
-        case 12:
+        case (UInt32)EnumImapStatusResponseCodes.UIDNextCode:
+        case (UInt32)EnumImapStatusResponseCodes.UIDValidityCode:
+        case (UInt32)EnumImapStatusResponseCodes.UnseenCode:
         {
-          // Codes 10 to 12 carry only a number. For example, code 11 with number 5 sets Number to
-          // 5 and leaves the other payload fields null.
+          // These codes carry only a number. For example, UIDVALIDITY with number 5 sets Number
+          // to 5 and leaves the other payload fields null.
           mNumber = (UInt32)inResponseText->number;
           break;
         }
-        case 13:
-        case 14:
+        case (UInt32)EnumImapStatusResponseCodes.AppendUIDCode:
+        case (UInt32)EnumImapStatusResponseCodes.CopyUIDCode:
         {
           mUidPlus = new UidPlus((BeldeviaUidPlus *)&inResponseText->uidPlus);
           break;
@@ -1424,9 +1424,9 @@ namespace Beldevia.Imap
       }
       else
       {
-        // The Beldevia Exception type is built from an error code here. -30 is the code every
-        // setter uses for a wrong key type.
-        throw new Exception(-30);
+        // The Beldevia Exception type is built from an error code here. IncorrectParameter is the
+        // code every setter uses for a wrong key type.
+        throw new Exception((int)ResultCodes.IncorrectParameter);
       }
     }
     /// <summary>
@@ -1476,7 +1476,7 @@ namespace Beldevia.Imap
       }
       else
       {
-        throw new Exception(-30);
+        throw new Exception((int)ResultCodes.IncorrectParameter);
       }
     }
     /// <summary>
@@ -1495,7 +1495,7 @@ namespace Beldevia.Imap
       }
       else
       {
-        throw new Exception(-30);
+        throw new Exception((int)ResultCodes.IncorrectParameter);
       }
     }
     /// <summary>

@@ -73,19 +73,19 @@ namespace Beldevia.Mime
 		///---------------------------------------------------------------------------
 		protected virtual void ProcessHeaderFields( )
 		{
-			// Options 1 through 6 select the address-list header fields; each gets its own
-			// OnContacts call, even when the field holds nothing usable.
-			ProcessContacts( 1 );
-			ProcessContacts( 2 );
-			ProcessContacts( 3 );
-			ProcessContacts( 4 );
-			ProcessContacts( 5 );
-			ProcessContacts( 6 );
+			// Each address-list header field gets its own OnContacts call, even when the field
+			// holds nothing usable.
+			ProcessContacts( (uint)EnumMessageFieldType.From );
+			ProcessContacts( (uint)EnumMessageFieldType.To );
+			ProcessContacts( (uint)EnumMessageFieldType.CC );
+			ProcessContacts( (uint)EnumMessageFieldType.Sender );
+			ProcessContacts( (uint)EnumMessageFieldType.ReplyTo );
+			ProcessContacts( (uint)EnumMessageFieldType.BCC );
 			
 			string theSubject;
 			
-			// Option 7 reads the subject field; OnSubject is skipped when GetField returns null.
-			theSubject = mMessage.GetField( null, 7 );
+			// OnSubject is skipped when GetField returns null.
+			theSubject = mMessage.GetField( null, (uint)EnumMessageFieldType.Subject );
 			
 			if ( theSubject != null )
 				OnSubject( theSubject );

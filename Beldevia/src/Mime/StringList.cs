@@ -68,12 +68,12 @@ namespace Beldevia.Mime
 			char* 	theString;
 			string 	result = "";
 
-			// A null pointer from the native call is reported as an exception with code -30 rather
-			// than returned as an empty string; callers never see null.
+			// A null pointer from the native call is reported as an IncorrectParameter exception
+			// rather than returned as an empty string; callers never see null.
 			theString 	= NativeMethods.BeldeviaStringListGetString( mObject, inIndex, 0 );
 			
 			if ( theString == null )
-				throw new Exception( -30 );
+				throw new Exception( (int)ResultCodes.IncorrectParameter );
 			
 			// The characters are copied into a managed string here, so the result stays valid
 			// after the native list changes or is released.
@@ -99,7 +99,7 @@ namespace Beldevia.Mime
 			theString 	= NativeMethods.BeldeviaStringListGetString( mObject, inIndex, inOptions );
 			
 			if ( theString == null )
-				throw new Exception( -30 );
+				throw new Exception( (int)ResultCodes.IncorrectParameter );
 			
 			result = new string( theString );
 			
@@ -124,7 +124,7 @@ namespace Beldevia.Mime
 					theString 	= NativeMethods.BeldeviaStringListGetString( mObject, inIndex, 0 );
 					
 					if ( theString == null )
-						throw new Exception( -30 );
+						throw new Exception( (int)ResultCodes.IncorrectParameter );
 					
 					result = new string( theString );
 		
