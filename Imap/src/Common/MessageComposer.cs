@@ -12,7 +12,7 @@ namespace Common
 	{
 	
 		private Beldevia.Mime.MessagePart mTextPart; // PlainTextPart object or UnicodeTextPart object.
-		private Beldevia.Mime.MessagePart mkHtmlPart;
+		private Beldevia.Mime.MessagePart mHtmlPart;
 		private ArrayList mAttachments;
 		private ArrayList mInlines;
 		
@@ -35,7 +35,7 @@ namespace Common
 		}
 		
 		/// <summary>
-		/// Flag 0 sets the type parameter to text/html, and flag 1 sets it to
+		/// PartType.kHtmlPart sets the type parameter to text/html, and kAlternativePart sets it to
 		/// multipart/alternative.
 		/// </summary>
 		private Beldevia.Mime.MessagePart CreateRelatedMultipart(uint parameterValueFlag)
@@ -44,10 +44,10 @@ namespace Common
      		String kParameterValue = null;
 			switch(parameterValueFlag)
 			{
-				case 0:
+				case (uint)PartType.kHtmlPart:
 					kParameterValue = "text/html";
 				break;
-				case 1:
+				case (uint)PartType.kAlternativePart:
 					kParameterValue = "multipart/alternative";
 				break;
 			}
@@ -132,7 +132,7 @@ namespace Common
 					// The HTML goes to the part as UTF-8, which keeps every character.
 					UTF8Encoding kEncoding = new UTF8Encoding();
 					kData.Html = kEncoding.GetBytes(value);
-				mkHtmlPart = new Beldevia.Mime.MessagePart(kData, 0);
+				mHtmlPart = new Beldevia.Mime.MessagePart(kData, 0);
 			}
 		}
 
@@ -228,10 +228,10 @@ namespace Common
 			// example, text, HTML and attachments give 1+2+8 = 11, which nests the alternative
 			// part inside a mixed part. A value of 0 matches no case, so nothing is built and null
 			// is returned.
-			uint kFlag = (uint)((mTextPart == null) ? 0 : 1);
-				 kFlag += (uint)((mkHtmlPart == null) ? 0 : 2);
-				 kFlag += (uint)((mInlines.Count == 0) ? 0 : 4);
-				 kFlag += (uint)((mAttachments.Count == 0) ? 0 : 8);
+			uint kFlag = (mTextPart == null) ? 0 : (uint)Part.kTextFlag;
+				 kFlag += (mHtmlPart == null) ? 0 : (uint)Part.kHtmlFlag;
+				 kFlag += (mInlines.Count == 0) ? 0 : (uint)Part.kInlineFlag;
+				 kFlag += (mAttachments.Count == 0) ? 0 : (uint)Part.kAttachmentFlag;
 			Beldevia.Mime.Message kMessage = null;
 			Beldevia.Mime.MessagePart kMixedMultipart = null;
 			Beldevia.Mime.MessagePart kAlternativeMultipart = null;
@@ -242,7 +242,7 @@ namespace Common
 					kMessage = new Beldevia.Mime.Message(mTextPart, 0);
 				break;
 				case 2:
-					kMessage = new Beldevia.Mime.Message(mkHtmlPart, 0);
+					kMessage = new Beldevia.Mime.Message(mHtmlPart, 0);
 				break;
 				// With no body, the inline parts are just children of a mixed part.
 				case 4:
@@ -256,34 +256,29 @@ namespace Common
 				// Text is added before HTML, so the alternative part lists the plain version
 				// first.
 				case 3:
-					Beldevia.Mime.MessagePart[] kp1 = {mTextPart, mkHtmlPart};
 					kMixedMultipart = CreateAlternativeMultipart();
-					kMixedMultipart.AddSubParts(kp1, 0);
+					kMixedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {mTextPart, mHtmlPart}, 0);
 				break;
 				case 5:
-					Beldevia.Mime.MessagePart[] kp2 = {mTextPart};
 					kMixedMultipart = CreateMixedMultipart();
-					kMixedMultipart.AddSubParts(kp2, 0);
+					kMixedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {mTextPart}, 0);
 					BindAttachments(ref kMixedMultipart, ref mInlines);
 				break;
 				case 9:
-					Beldevia.Mime.MessagePart[] kp3 = {mTextPart};
 					kMixedMultipart = CreateMixedMultipart();
-					kMixedMultipart.AddSubParts(kp3, 0);
+					kMixedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {mTextPart}, 0);
 					BindAttachments(ref kMixedMultipart, ref mAttachments);
 				break;
 				// The HTML part comes first so it is the root of the related part, and the inline
 				// parts follow it.
 				case 6:
-					Beldevia.Mime.MessagePart[] kp4 = {mkHtmlPart};
-					kMixedMultipart = CreateRelatedMultipart(0);
-					kMixedMultipart.AddSubParts(kp4, 0);
+					kMixedMultipart = CreateRelatedMultipart((uint)PartType.kHtmlPart);
+					kMixedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {mHtmlPart}, 0);
 					BindAttachments(ref kMixedMultipart, ref mInlines);
 				break;
 				case 10:
-					Beldevia.Mime.MessagePart[] kp5 = {mkHtmlPart};
 					kMixedMultipart = CreateMixedMultipart();
-					kMixedMultipart.AddSubParts(kp5, 0);
+					kMixedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {mHtmlPart}, 0);
 					BindAttachments(ref kMixedMultipart, ref mAttachments);
 				break;
 				// Inline parts are added before attachments, so they come first in the mixed part.
@@ -295,56 +290,46 @@ namespace Common
 				// The related root's type parameter is multipart/alternative because its first
 				// child is the alternative part. The inline parts follow as its siblings.
 				case 7:
-					Beldevia.Mime.MessagePart[] kp6 = {mTextPart, mkHtmlPart};
 					kAlternativeMultipart = CreateAlternativeMultipart();
-					kAlternativeMultipart.AddSubParts(kp6, 0);
-					kMixedMultipart = CreateRelatedMultipart(1);
-					Beldevia.Mime.MessagePart[] kp7 = {kAlternativeMultipart};
-					kMixedMultipart.AddSubParts(kp7, 0);
+					kAlternativeMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {mTextPart, mHtmlPart}, 0);
+					kMixedMultipart = CreateRelatedMultipart((uint)PartType.kAlternativePart);
+					kMixedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {kAlternativeMultipart}, 0);
 					BindAttachments(ref kMixedMultipart, ref mInlines);
 				break;
 				case 11:
-					Beldevia.Mime.MessagePart[] kp8 = {mTextPart, mkHtmlPart};
 					kAlternativeMultipart = CreateAlternativeMultipart();
-					kAlternativeMultipart.AddSubParts(kp8, 0);
+					kAlternativeMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {mTextPart, mHtmlPart}, 0);
 					kMixedMultipart = CreateMixedMultipart();
-					Beldevia.Mime.MessagePart[] kp9 = {kAlternativeMultipart};
-					kMixedMultipart.AddSubParts(kp9, 0);
+					kMixedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {kAlternativeMultipart}, 0);
 					BindAttachments(ref kMixedMultipart, ref mAttachments);
 				break;
 				case 13:
 					kMixedMultipart = CreateMixedMultipart();
-					Beldevia.Mime.MessagePart[] kp10 = {mTextPart};
-					kMixedMultipart.AddSubParts(kp10, 0);
+					kMixedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {mTextPart}, 0);
 					BindAttachments(ref kMixedMultipart, ref mInlines);
 					BindAttachments(ref kMixedMultipart, ref mAttachments);
 				break;
 				// HTML and inline parts go into a related part with type text/html. That part
 				// becomes the first child of the mixed root, ahead of the attachments.
 				case 14:
-					kRelatedMultipart = CreateRelatedMultipart(0);
-					Beldevia.Mime.MessagePart[] kp11 = {mkHtmlPart};
-					kRelatedMultipart.AddSubParts(kp11, 0);
+					kRelatedMultipart = CreateRelatedMultipart((uint)PartType.kHtmlPart);
+					kRelatedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {mHtmlPart}, 0);
 					BindAttachments(ref kRelatedMultipart, ref mInlines);
 					kMixedMultipart = CreateMixedMultipart();
-					Beldevia.Mime.MessagePart[] kp12 = {kRelatedMultipart};
-					kMixedMultipart.AddSubParts(kp12, 0);
+					kMixedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {kRelatedMultipart}, 0);
 					BindAttachments(ref kMixedMultipart, ref mAttachments);
 				break;
 				// The nesting is mixed > related > alternative. The related part holds the
 				// alternative body, then the inline parts. The mixed part holds the related part,
 				// then the attachments.
 				case 15:
-					Beldevia.Mime.MessagePart[] kp13 = {mTextPart, mkHtmlPart};
 					kAlternativeMultipart = CreateAlternativeMultipart();
-					kAlternativeMultipart.AddSubParts(kp13, 0);
-					kRelatedMultipart = CreateRelatedMultipart(1);
-					Beldevia.Mime.MessagePart[] kp14 = {kAlternativeMultipart};
-					kRelatedMultipart.AddSubParts(kp14, 0);
+					kAlternativeMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {mTextPart, mHtmlPart}, 0);
+					kRelatedMultipart = CreateRelatedMultipart((uint)PartType.kAlternativePart);
+					kRelatedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {kAlternativeMultipart}, 0);
 					BindAttachments(ref kRelatedMultipart, ref mInlines);
 					kMixedMultipart = CreateMixedMultipart();
-					Beldevia.Mime.MessagePart[] kp15 = {kRelatedMultipart};
-					kMixedMultipart.AddSubParts(kp15, 0);
+					kMixedMultipart.AddSubParts(new Beldevia.Mime.MessagePart[] {kRelatedMultipart}, 0);
 					BindAttachments(ref kMixedMultipart, ref mAttachments);
 				break;
 			}
@@ -360,18 +345,18 @@ namespace Common
 			{
 				// From is set unconditionally. The other contact lists are set only when they are
 				// non-null.
-				kMessage.SetContactList(inFromContact, 1);
+				kMessage.SetContactList(inFromContact, (uint)Beldevia.Mime.EnumMessageFieldType.From);
 				if(inSenderContact != null)
-					kMessage.SetContactList(inSenderContact, 4);
+					kMessage.SetContactList(inSenderContact, (uint)Beldevia.Mime.EnumMessageFieldType.Sender);
 				if(inToContact != null)
-					kMessage.SetContactList(inToContact, 2);
+					kMessage.SetContactList(inToContact, (uint)Beldevia.Mime.EnumMessageFieldType.To);
 				if(inCCContact != null)
-					kMessage.SetContactList(inCCContact, 3);			
+					kMessage.SetContactList(inCCContact, (uint)Beldevia.Mime.EnumMessageFieldType.CC);			
 				if(inBCContact != null)
-					kMessage.SetContactList(inBCContact, 6);
-				kMessage.SetField(null, inMessageSubject, 7);
+					kMessage.SetContactList(inBCContact, (uint)Beldevia.Mime.EnumMessageFieldType.BCC);
+				kMessage.SetField(null, inMessageSubject, (uint)Beldevia.Mime.EnumMessageFieldType.Subject);
 				// This is the MIME version header, always "1.0".
-				kMessage.SetField(null, "1.0", 8);
+				kMessage.SetField(null, "1.0", (uint)Beldevia.Mime.EnumMessageFieldType.MimeVersion);
 			}
 			return kMessage;
    		}
