@@ -10,32 +10,32 @@ namespace Imap
 	public partial class MainForm : System.Windows.Forms.Form
 	{
         #region myConstants
-        private const uint FolderAttributesMask = 3u;
-        private const uint FolderAttributeNoSelect = 1u;
+        private const uint FolderAttributesMask = (uint)EnumImapMailboxAttributes.StandardAttibutesMask;
+        private const uint FolderAttributeNoSelect = (uint)EnumImapMailboxAttributes.NoselectAttribute;
 
-        private const uint FetchAttrUid = 1u;
-        private const uint FetchAttrFlags = 4u;
-        private const uint FetchAttrRfc822 = 6u;
-        private const uint FetchAttrRfc822Header = 9u;
+        private const uint FetchAttrFlags = (uint)EnumImapFetchAttribute.Flags;
+        private const uint FetchAttrRfc822Header = (uint)EnumImapFetchAttribute.RFC822Header;
+        private const uint FetchAttrRfc822Text = (uint)EnumImapFetchAttribute.RFC822Text;
+        private const uint FetchAttrUid = (uint)EnumImapFetchAttribute.Uid;
 
-        private const uint MimeFieldSubject = 7u;
+        private const uint MimeFieldSubject = (uint)Beldevia.Mime.EnumMessageFieldType.Subject;
 
-        private const uint FlagDeleted = 4u;
+        private const uint FlagDeleted = (uint)EnumImapStatusResponseFlags.Deleted;
 
-        private const uint StoreSetFlags = 1u;
-        private const uint StoreUnsetFlags = 2u;
-        private const uint StoreFlagsSilent = 1u;
+        private const uint StoreAddFlags = (uint)EnumImapStoreOptions.AddFlags;
+        private const uint StoreRemoveFlags = (uint)EnumImapStoreOptions.RemoveFlags;
+        private const uint StoreByUid = (uint)EnumImapUIDOptions.ImapUIDOption;
 
-        private const uint ClientSessionType = 60u;
+        private const uint SessionTimeoutSeconds = 60u;
         private const uint ConnectionPlain = 0u;
-        private const uint ConnectionSsl = 1u;
+        private const uint ConnectionSsl = (uint)EnumImapUseSSLOption.UseSSLOption;
 
-        private const uint AuthAutomatic = 0u;
-        private const uint AuthLogin = 1u;
-        private const uint AuthPlain = 2u;
-        private const uint AuthCramMd5 = 3u;
-        private const uint AuthNtlm = 4u;
-        private const uint AuthUserPass = 5u;
+        private const uint AuthAutomatic = (uint)EnumImapAuthModes.Automatic;
+        private const uint AuthLogin = (uint)EnumImapAuthModes.Login;
+        private const uint AuthPlain = (uint)EnumImapAuthModes.Plain;
+        private const uint AuthCramMd5 = (uint)EnumImapAuthModes.CramMD5;
+        private const uint AuthNtlm = (uint)EnumImapAuthModes.NTLM;
+        private const uint AuthUserPass = (uint)EnumImapAuthModes.LoginCommand;
 
         private const uint MailboxReadWrite = 0u;
         #endregion
@@ -136,9 +136,9 @@ namespace Imap
                     ImapSequenceSet msgSequence=new ImapSequenceSet();
                     FetchMessageAttribute[] fetchAttr = new FetchMessageAttribute[3];
                     
-                    fetchAttr[0] = new FetchMessageAttribute(FetchAttrUid);
-                    fetchAttr[1] = new FetchMessageAttribute(FetchAttrFlags);
-                    fetchAttr[2] = new FetchMessageAttribute(FetchAttrRfc822Header);
+                    fetchAttr[0] = new FetchMessageAttribute(FetchAttrFlags);
+                    fetchAttr[1] = new FetchMessageAttribute(FetchAttrRfc822Header);
+                    fetchAttr[2] = new FetchMessageAttribute(FetchAttrUid);
                     
                     for (int i=e.StartIndex; i <= e.EndIndex; i++)
                     {
@@ -174,7 +174,7 @@ namespace Imap
                 {
                     // Rows past the message count, or an empty mailbox, keep the previously built
                     // item.
-                    if ((e.ItemIndex <= (long)folder.Exists) && (folder.Exists > 0))
+                    if ((e.ItemIndex <= folder.Exists) && (folder.Exists > 0))
                     {
                         // Converts the 0-based row to the 1-based sequence number the folder uses.
                         uint msgIndex=(uint)e.ItemIndex+1;
@@ -242,7 +242,7 @@ namespace Imap
                 bool connected = false;
                 // Connect reports its own errors and resets the form, so a false result just ends
                 // the click.
-                if (!(bool)Connect(ref connected))
+                if (!Connect(ref connected))
                 {
                     return;
                 }
@@ -446,7 +446,7 @@ namespace Imap
                     
                     // The response handler is built on the new session so that it records the
                     // folders and message data the server returns.
-                    mImapSession = new ImapSession(ClientSessionType, connectionType);
+                    mImapSession = new ImapSession(SessionTimeoutSeconds, connectionType);
                     
                     mResponseHandler = new ImapResponseHandler(ref mImapSession);
                     
@@ -588,7 +588,7 @@ namespace Imap
                     bool connected = false;
                     // A failed reconnect has already reset the form, so the selection change is
                     // dropped.
-                    if (!(bool)Connect(ref connected))
+                    if (!Connect(ref connected))
                     {
                         return;
                     }
@@ -694,7 +694,7 @@ namespace Imap
             {
                 //connect and authenticate
                 bool connected = false;
-                if (!(bool)Connect(ref connected))
+                if (!Connect(ref connected))
                 {
                     return;
                 }
@@ -716,12 +716,12 @@ namespace Imap
                         // Converts the 0-based row to the 1-based sequence number.
                         uint selectedIndex = (uint)(itemIndex + 1);
                         bool isMessageDataValid = true;
-                        // Only headers are loaded for the list; the whole RFC822 message is
-                        // fetched on first open and reused after that.
+                        // Only headers are loaded for the list; the message text is fetched on
+                        // first open, joined to the header and reused after that.
                         if (!folder.GetMessageDataAtIndex(selectedIndex).HasFullMessageData)
                         {
                             FetchMessageAttribute[] fetchAttr = new FetchMessageAttribute[1];
-                            fetchAttr[0] = new FetchMessageAttribute(FetchAttrRfc822);
+                            fetchAttr[0] = new FetchMessageAttribute(FetchAttrRfc822Text);
                             ImapSequenceSet msgSequence = new ImapSequenceSet();
                             msgSequence.AddNumber(selectedIndex, 0u);
                             isMessageDataValid = FetchData(fetchAttr, ref msgSequence);
@@ -851,7 +851,7 @@ namespace Imap
                         ImapFolder folder = GetActiveMailbox();
                         StoreMessageData storeData = new StoreMessageData(
                             new Flags(FlagDeleted),
-                            StoreSetFlags);
+                            StoreAddFlags);
                         ImapSequenceSet msgSequence = new ImapSequenceSet();
                         // UIDs are collected, not sequence numbers, because sequence numbers shift
                         // when messages are expunged and the pending set may be kept across
@@ -872,10 +872,9 @@ namespace Imap
                             {
                                 folder.SelectedForDeletion.AddSequenceSet(ref msgSequence);
                             }
-                            // The silent mode is requested so the server need not echo the new
-                            // flags back.
+                            // The set holds UIDs, so the flags are stored by UID.
                             mImapSession.Store(ref msgSequence, storeData, 
-                                StoreFlagsSilent);
+                                StoreByUid);
                             // Reselecting the mailbox re-runs SELECT and resets the message list
                             // so the new colours are drawn.
                             listViewMailboxes.Items[mResponseHandler.GetFolderIndex(folder.Name)].Selected = true;
@@ -899,7 +898,7 @@ namespace Imap
                      ImapFolder folder = GetActiveMailbox();
                      StoreMessageData storeData = new StoreMessageData(
                                               new Flags(FlagDeleted),
-                                              StoreUnsetFlags);
+                                              StoreRemoveFlags);
                      ImapSequenceSet msgSequence = new ImapSequenceSet();
                      uint selectedIndex = 0;
                      foreach (int itemIndex in listViewMessages.SelectedIndices)
@@ -920,7 +919,7 @@ namespace Imap
                              folder.SelectedForDeletion.RemoveSequenceSet(ref msgSequence);
                          }
                          mImapSession.Store(ref msgSequence, storeData, 
-                                StoreFlagsSilent);
+                                StoreByUid);
                          listViewMailboxes.Items[mResponseHandler.GetFolderIndex(folder.Name)].Selected = true;
                          toolStripStatusLabelText.Text = "";
                      } 
