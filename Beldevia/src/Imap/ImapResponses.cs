@@ -119,9 +119,9 @@ namespace Beldevia.Imap
     /// </summary>
     internal     unsafe  ResponseText(BeldeviaResponseText * inResponseText)
     {
-      mCode = (UInt32)inResponseText->code;
-      mCodeText = new String((sbyte *)inResponseText->codeText);
-      mReadableText = new String((sbyte *)inResponseText->readableText);
+      mCode = inResponseText->code;
+      mCodeText = new String(inResponseText->codeText);
+      mReadableText = new String(inResponseText->readableText);
       mText = null;
       mNumber = 0;
       mUidPlus = null;
@@ -134,7 +134,7 @@ namespace Beldevia.Imap
       {
         case (UInt32)EnumImapStatusResponseCodes.XUserDefinedCode:
         {
-          mText = new String((sbyte *)inResponseText->text);
+          mText = new String(inResponseText->text);
           break;
         }
         case (UInt32)EnumImapStatusResponseCodes.BadCharsetCode:
@@ -149,7 +149,7 @@ namespace Beldevia.Imap
         {
           // The flags and uidPlus members sit inline in the native struct, so their address is
           // taken here instead of reading a pointer field.
-          mPermanentFlags = new Flags((BeldeviaFlags *)&inResponseText->flags);
+          mPermanentFlags = new Flags(&inResponseText->flags);
           break;
         }
         case (UInt32)EnumImapStatusResponseCodes.UIDNextCode:
@@ -158,13 +158,13 @@ namespace Beldevia.Imap
         {
           // These codes carry only a number. For example, UIDVALIDITY with number 5 sets Number
           // to 5 and leaves the other payload fields null.
-          mNumber = (UInt32)inResponseText->number;
+          mNumber = inResponseText->number;
           break;
         }
         case (UInt32)EnumImapStatusResponseCodes.AppendUIDCode:
         case (UInt32)EnumImapStatusResponseCodes.CopyUIDCode:
         {
-          mUidPlus = new UidPlus((BeldeviaUidPlus *)&inResponseText->uidPlus);
+          mUidPlus = new UidPlus(&inResponseText->uidPlus);
           break;
         }
       }
@@ -267,8 +267,8 @@ namespace Beldevia.Imap
     /// </summary>
     internal     unsafe  StatusResponse(BeldeviaStatusResponse * inResponse)
     {
-      mResponseType = (UInt32)inResponse->responseType;
-      mResponseText = new ResponseText((BeldeviaResponseText *)&inResponse->responseText);
+      mResponseType = inResponse->responseType;
+      mResponseText = new ResponseText(&inResponse->responseText);
     }
 
   }
@@ -353,7 +353,7 @@ namespace Beldevia.Imap
     {
       // Attributes is a bit set. CustomAttributes is built only when the native pointer is
       // non-zero.
-      mAttributes = (UInt32)inResponse->attributes;
+      mAttributes = inResponse->attributes;
       // Pointers are carried through UInt32, which assumes 32-bit addresses; on a 64-bit process
       // the cast would cut the pointer.
       UInt32 customAttributes = (UInt32)inResponse->customAttributes;
@@ -368,7 +368,7 @@ namespace Beldevia.Imap
       // The native delimiter is widened straight to Char with no charset conversion, so only
       // single-byte delimiter values come through unchanged.
       mDelimiter = (Char)inResponse->delimiter;
-      mMailboxName = new String((sbyte *)inResponse->mailboxName);
+      mMailboxName = new String(inResponse->mailboxName);
     }
   }
 
@@ -446,12 +446,12 @@ namespace Beldevia.Imap
     }
     internal     unsafe  MailboxStatusResponse(BeldeviaMailboxStatusResponse * inResponse)
     {
-      mMailboxName = new String((sbyte *)inResponse->mailboxName);
-      mMessages = (UInt32)inResponse->messages;
-      mRecent = (UInt32)inResponse->recent;
-      mUidNext = (UInt32)inResponse->uidNext;
-      mUidValidity = (UInt32)inResponse->uidValidity;
-      mUnseen = (UInt32)inResponse->unseen;
+      mMailboxName = new String(inResponse->mailboxName);
+      mMessages = inResponse->messages;
+      mRecent = inResponse->recent;
+      mUidNext = inResponse->uidNext;
+      mUidValidity = inResponse->uidValidity;
+      mUnseen = inResponse->unseen;
     }
 
   }
@@ -526,7 +526,7 @@ namespace Beldevia.Imap
     }
     internal     unsafe  NumberResponse(BeldeviaNumberResponse * inResponse)
     {
-      mNumber = (UInt32)inResponse->number;
+      mNumber = inResponse->number;
     }
   }
 
@@ -779,8 +779,8 @@ namespace Beldevia.Imap
     /// </summary>
     internal     unsafe  BodySectionData(BeldeviaBodySectionData * inData)
     {
-      mSection = new String((sbyte *)inData->section);
-      mDataOrigin = (UInt32)inData->dataOrigin;
+      mSection = new String(inData->section);
+      mDataOrigin = inData->dataOrigin;
       mData = new Byte[inData->dataLength];
       IntPtr sectionDataPtr = new IntPtr(inData->data);
       Marshal.Copy(sectionDataPtr, mData, 0, inData->dataLength);
@@ -1185,12 +1185,12 @@ namespace Beldevia.Imap
     /// </summary>
     internal     unsafe  FetchResponse(BeldeviaFetchResponse * inResponse)
     {
-      mMessageNumber = (UInt32)inResponse->messageNumber;
-      mFlags = new Flags((BeldeviaFlags *)&inResponse->messageFlags);
-      mEnvelope = new FetchEnvelopeData((BeldeviaFetchEnvelopeData *)&inResponse->envelope);
+      mMessageNumber = inResponse->messageNumber;
+      mFlags = new Flags(&inResponse->messageFlags);
+      mEnvelope = new FetchEnvelopeData(&inResponse->envelope);
       mInternalDate = null;
-      mUid = (UInt32)inResponse->uid;
-      mRfc822Size = (UInt32)inResponse->rfc822Size;
+      mUid = inResponse->uid;
+      mRfc822Size = inResponse->rfc822Size;
       mRfc822 = null;
       mRfc822Header = null;
       mRfc822Text = null;
@@ -1204,9 +1204,9 @@ namespace Beldevia.Imap
       }
       // Each RFC822 part is copied only when its data pointer is non-null, so an unrequested part
       // stays null rather than becoming an empty array.
-      CopyRFC822Data(ref mRfc822, (BeldeviaRFC822Data *)&inResponse->rfc822);
-      CopyRFC822Data(ref mRfc822Header, (BeldeviaRFC822Data *)&inResponse->rfc822Header);
-      CopyRFC822Data(ref mRfc822Text, (BeldeviaRFC822Data *)&inResponse->rfc822Text);
+      CopyRFC822Data(ref mRfc822, &inResponse->rfc822);
+      CopyRFC822Data(ref mRfc822Header, &inResponse->rfc822Header);
+      CopyRFC822Data(ref mRfc822Text, &inResponse->rfc822Text);
       // mSections is always allocated, so no sections gives an empty array, not null. The loop
       // bound rereads sectionCount, so it must match the count used to size the array.
       Int32 sections = inResponse->sectionCount;

@@ -21,7 +21,7 @@ namespace Beldevia.Mime
 			mContentID = null;
 			mContentType = null;
 			mContentDisposition = null;
-			mEncoding = (uint)inPartData->mEncoding;
+			mEncoding = inPartData->mEncoding;
 
 			uint anEncoded;
 

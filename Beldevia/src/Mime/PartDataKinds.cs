@@ -30,7 +30,7 @@ namespace Beldevia.Mime
                 mText = new byte[inPartData->length];
 
                 IntPtr start = new IntPtr(inPartData->bytes);
-                System.Runtime.InteropServices.Marshal.Copy(start, mText, 0, (int)inPartData->length);
+                System.Runtime.InteropServices.Marshal.Copy(start, mText, 0, inPartData->length);
 
                 mCharacterSet = inPartData->charSetIndex;
         	    success = true; 
@@ -47,7 +47,7 @@ namespace Beldevia.Mime
         {
             // Releases only the buffer made by the last op_Implicit call. The native memory read
             // in the constructor is not owned by this object.
-            NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mTextPtr);
+            NativeMethods.BeldeviaDeallocateBeldeviaPartData(mTextPtr);
         }
 
         public byte [] Text
@@ -71,7 +71,7 @@ namespace Beldevia.Mime
             s->mDataType = (int)PartDataType.Binary;
             // Frees the buffer from any earlier call before a new one is allocated, so calling
             // this more than once does not leak.
-            NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mTextPtr);
+            NativeMethods.BeldeviaDeallocateBeldeviaPartData(mTextPtr);
             void* buff = NativeMethods.BeldeviaMalloc((uint)mText.Length);
             mTextPtr = (sbyte*)buff;
             IntPtr start = new IntPtr(buff);
@@ -141,7 +141,7 @@ namespace Beldevia.Mime
 
         unsafe private void  ReleaseResources()
         {
-            NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mHtmlPtr);
+            NativeMethods.BeldeviaDeallocateBeldeviaPartData(mHtmlPtr);
         }
         public byte[] Html
         {
@@ -155,7 +155,7 @@ namespace Beldevia.Mime
 
             // Frees the buffer from the last call first, so repeated conversions each keep only
             // one live buffer.
-            NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mHtmlPtr);
+            NativeMethods.BeldeviaDeallocateBeldeviaPartData(mHtmlPtr);
             void* buff = NativeMethods.BeldeviaMalloc((uint)mHtml.Length);
             mHtmlPtr = (sbyte*)buff;
             IntPtr start = new IntPtr(buff);
@@ -291,7 +291,7 @@ namespace Beldevia.Mime
 
                 mData = new byte[inPartData->length];
                 IntPtr start = new IntPtr(inPartData->bytes);
-                System.Runtime.InteropServices.Marshal.Copy(start, mData, 0, (int)inPartData->length);
+                System.Runtime.InteropServices.Marshal.Copy(start, mData, 0, inPartData->length);
 
     	        success = true; 
             }
@@ -312,7 +312,7 @@ namespace Beldevia.Mime
         {
             base.op_Implicit(s);
             s->mDataType = (int)PartDataType.BasePart;
-            NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mDataPtr);
+            NativeMethods.BeldeviaDeallocateBeldeviaPartData(mDataPtr);
             mDataPtr = (sbyte*)NativeMethods.BeldeviaMalloc((uint)mData.Length);
             System.Runtime.InteropServices.Marshal.Copy(mData, 0, new IntPtr(mDataPtr), mData.Length);
             s->bytes = (char*)mDataPtr;
@@ -327,7 +327,7 @@ namespace Beldevia.Mime
         {
             if (disposing)
             {
-                NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mDataPtr);
+                NativeMethods.BeldeviaDeallocateBeldeviaPartData(mDataPtr);
                 mDataPtr = null;
             }
             base.Dispose(disposing);
@@ -438,7 +438,7 @@ namespace Beldevia.Mime
 
         unsafe private void  ReleaseResources()
         {
-                NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mSubParts);
+                NativeMethods.BeldeviaDeallocateBeldeviaPartData(mSubParts);
         }
 
         public MessagePart[] SubParts
@@ -455,7 +455,7 @@ namespace Beldevia.Mime
             // When SubParts is null, numParts and parts stay as the base left them.
             if (mMsgs != null)
             {
-                NativeMethods.BeldeviaDeallocateBeldeviaPartData((void *)mSubParts);
+                NativeMethods.BeldeviaDeallocateBeldeviaPartData(mSubParts);
                 s->numParts = mMsgs.Length;
 
                 uint size;
