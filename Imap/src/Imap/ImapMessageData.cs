@@ -111,10 +111,10 @@ namespace Imap
                                 // Builds a new message from the first headerLength bytes of the
                                 // stored data followed by the fetched text, so any old body is
                                 // dropped.
-                                byte[] newMessageData = new Byte[(long) headerLength + value.Rfc822Text.Length];
+                                byte[] newMessageData = new Byte[headerLength + value.Rfc822Text.Length];
 
-                                Array.Copy(oldMessageData, newMessageData, (long) headerLength);
-                                Array.Copy(value.Rfc822Text, 0, newMessageData, (long) headerLength, (long) value.Rfc822Text.Length);
+                                Array.Copy(oldMessageData, newMessageData, headerLength);
+                                Array.Copy(value.Rfc822Text, 0, newMessageData, headerLength, value.Rfc822Text.Length);
 
                                 mMessage = new Message(newMessageData, 0);
                                 mFullMessageData = true;
