@@ -401,14 +401,14 @@ namespace Beldevia.Imap
 		}
 		internal unsafe UidPlus(BeldeviaUidPlus* inUidPlus)
 		{
-			// The native record is read as three consecutive 32-bit ints: the UIDVALIDITY value,
+			// The native record holds three 32-bit ints: the UIDVALIDITY value,
 			// the source set handle and the destination set handle. For example, {7, 0, 0} gives
 			// UidValidity 7 and both sets null.
-			mUidValidity = (uint)(*((int*)inUidPlus + 0));
+			mUidValidity = (uint)inUidPlus->uidValidity;
 			mSourceSequenceSet = null;
 			mDestSequenceSet = null;
 
-			uint sourceSetHandle = (uint)(*((int*)inUidPlus + 1));
+			uint sourceSetHandle = (uint)inUidPlus->sourceSet;
 			// A zero handle means the server reported no set, so the property stays null instead
 			// of wrapping an invalid handle.
 			if (sourceSetHandle != 0)
@@ -416,7 +416,7 @@ namespace Beldevia.Imap
 				mSourceSequenceSet = new ImapSequenceSet(sourceSetHandle);
 			}
 			
-			uint destSetHandle = (uint)(*((int*)inUidPlus + 2));
+			uint destSetHandle = (uint)inUidPlus->destSet;
 			if (destSetHandle != 0)
 			{
 				mDestSequenceSet = new ImapSequenceSet(destSetHandle);
@@ -437,8 +437,8 @@ namespace Beldevia.Imap
 			mCustomFlags = null;
 			// The native flags record holds a 32-bit standard flag bitmask followed by a handle to
 			// a custom flag list.
-			mFlags = (uint)(*((int*)inFlags + 0));
-			uint customFlagsHandle = (uint)(*((int*)inFlags + 1));
+			mFlags = (uint)inFlags->flags;
+			uint customFlagsHandle = (uint)inFlags->customFlags;
 			// When the handle is zero, CustomFlags stays null, so callers must check for null
 			// before they enumerate it.
 			if (customFlagsHandle != 0)
