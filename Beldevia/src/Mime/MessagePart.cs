@@ -42,7 +42,7 @@ namespace Beldevia.Mime
 		public unsafe MessagePart( PartData inData, uint inOptions ) : base( null )
 		{
 			BeldeviaPartData theData = new BeldeviaPartData();
-			mObject = NativeMethods.Add( CreateEntity( inData.op_Implicit( &theData ) ) );
+			mObject = NativeMethods.Add( CreateEntity( inData.GetCData( &theData ) ) );
 		}
 
 		internal unsafe BeldeviaOpaqueMessagePart* GetObject()

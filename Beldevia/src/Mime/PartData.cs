@@ -60,7 +60,7 @@ namespace Beldevia.Mime
 		/// Fills the fields that every part has: the content ID, kept in mContentIDPtr until the
 		/// next call or Dispose, the content type and disposition handles and the encoding.
 		/// </summary>
-		internal virtual unsafe BeldeviaPartData* op_Implicit(BeldeviaPartData* s)
+		internal virtual unsafe BeldeviaPartData* GetCData(BeldeviaPartData* s)
 		{
 			ReleaseContentID();
 			if (mContentID != null)

@@ -45,7 +45,7 @@ namespace Beldevia.Mime
         }
         unsafe private void ReleaseResources()
         {
-            // Releases only the buffer made by the last op_Implicit call. The native memory read
+            // Releases only the buffer made by the last GetCData call. The native memory read
             // in the constructor is not owned by this object.
             NativeMethods.BeldeviaDeallocateBeldeviaPartData(mTextPtr);
         }
@@ -65,9 +65,9 @@ namespace Beldevia.Mime
         /// Fills a native struct from this object. The buffer it points to belongs to this object
         /// and stays valid only until the next call or Dispose.
         /// </summary>
-        internal override unsafe BeldeviaPartData* op_Implicit(BeldeviaPartData *s)
+        internal override unsafe BeldeviaPartData* GetCData(BeldeviaPartData *s)
         {
-            base.op_Implicit(s);
+            base.GetCData(s);
             s->mDataType = (int)PartDataType.Binary;
             // Frees the buffer from any earlier call before a new one is allocated, so calling
             // this more than once does not leak.
@@ -148,9 +148,9 @@ namespace Beldevia.Mime
             get { return mHtml; }
             set { mHtml = value; }
         }
-        internal unsafe override BeldeviaPartData* op_Implicit(BeldeviaPartData * s)
+        internal unsafe override BeldeviaPartData* GetCData(BeldeviaPartData * s)
         {
-            base.op_Implicit(s);
+            base.GetCData(s);
             s->mDataType = (int)PartDataType.HtmlText;
 
             // Frees the buffer from the last call first, so repeated conversions each keep only
@@ -229,9 +229,9 @@ namespace Beldevia.Mime
             get { return mText; }
             set { mText = value; }
         }
-        unsafe internal override BeldeviaPartData* op_Implicit(BeldeviaPartData * s)
+        unsafe internal override BeldeviaPartData* GetCData(BeldeviaPartData * s)
         {
-            base.op_Implicit(s);
+            base.GetCData(s);
             s->mDataType = (int)PartDataType.UnicodePlainText;
             // Frees the string from the last call before a new one is allocated.
             // StringToHGlobalUni adds a zero terminator, but length still gives the char count.
@@ -308,9 +308,9 @@ namespace Beldevia.Mime
             set { mData = value; }
         }
 
-        unsafe internal override BeldeviaPartData* op_Implicit(BeldeviaPartData * s)
+        unsafe internal override BeldeviaPartData* GetCData(BeldeviaPartData * s)
         {
-            base.op_Implicit(s);
+            base.GetCData(s);
             s->mDataType = (int)PartDataType.BasePart;
             NativeMethods.BeldeviaDeallocateBeldeviaPartData(mDataPtr);
             mDataPtr = (sbyte*)NativeMethods.BeldeviaMalloc((uint)mData.Length);
@@ -374,9 +374,9 @@ namespace Beldevia.Mime
             get { return mFilePath; }
             set { mFilePath = value; }
         }
-        unsafe internal override BeldeviaPartData* op_Implicit(BeldeviaPartData * s)
+        unsafe internal override BeldeviaPartData* GetCData(BeldeviaPartData * s)
         {
-            base.op_Implicit(s);
+            base.GetCData(s);
             s->mDataType = (int)PartDataType.FilePart;
             if (mFilePathPtr != IntPtr.Zero)
                 Marshal.FreeHGlobal(mFilePathPtr);
@@ -447,9 +447,9 @@ namespace Beldevia.Mime
             set {  mMsgs = value; }
         }
 
-        unsafe internal override BeldeviaPartData* op_Implicit(BeldeviaPartData * s)
+        unsafe internal override BeldeviaPartData* GetCData(BeldeviaPartData * s)
         {
-            base.op_Implicit(s);
+            base.GetCData(s);
             s->mDataType = (int)PartDataType.CompositePart;
 
             // When SubParts is null, numParts and parts stay as the base left them.

@@ -3,7 +3,7 @@ using Beldevia.Mime;
 namespace Beldevia.Mime
 {
 	/// <summary>
-	/// The kind of data a BeldeviaPartData carries, written by op_Implicit and checked by the part
+	/// The kind of data a BeldeviaPartData carries, written by GetCData and checked by the part
 	/// data constructors.
 	/// </summary>
 	public enum PartDataType : int

@@ -11,7 +11,7 @@ namespace Beldevia.Pop3
 		{
 			// Copies the native UID into a managed string, so the values stay usable after the
 			// native info is released.
-			mMessageUID = new string( inMessageInfo->mMessageUID ) as string;
+			mMessageUID = new string( inMessageInfo->mMessageUID );
 			mMessageNumber = inMessageInfo->mMessageNumber;
 			mMessageSize = inMessageInfo->mMessageSize;
 			mMessageTimeLag = inMessageInfo->mMessageTimeLag;
